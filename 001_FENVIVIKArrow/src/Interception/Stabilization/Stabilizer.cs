@@ -1,0 +1,176 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Threading;
+using System.Net;
+
+using FENVIVIK.DRSS;
+using FENVIVIK.DRSS.Statistics;
+using FENVIVIK.DRSS.ManagedObjects;
+using FENVIVIK.DRSS.ActiveObjects;
+using FENVIVIK.DRSS.Platform;
+using FENVIVIK.DRSS.Platform.MethodInvocation;
+using FENVIVIK.DRSS.Platform.Messaging;
+using FENVIVIK.DRSS.Platform.Messaging.Interception;
+using FENVIVIK.DRSS.Platform.Messaging.Transport;
+using FENVIVIK.DRSS.Platform.StubsAndSkeletons;
+using FENVIVIK.DRSS.Util;
+
+using FENVIVIK.Arrow.Protocol;
+using FENVIVIK.Arrow.Protocol.Proxies;
+
+
+namespace FENVIVIK.Arrow.Interception.Stabilization
+{
+	public partial class Stabilizer : MarshalByRefObject
+	{
+		private event RequestEventHandler RequestEvent;
+		private Node localNode;
+		private string parentName;
+		private ArrayList childNode;
+		private MessageHistory mHist;
+
+		/// <summary>
+		/// One slot per entry of childNode, indexed by the position getChildIndex returns.
+		/// </summary>
+		private bool[] state;
+		private int[] sent;
+		private int[] v;
+		private long[] epoch;
+
+		//for debugging
+		private DebugLog LOG;
+		private bool DEBUGGING=false;
+
+        private bool[] firstTime;
+
+		/// <summary>
+		/// Same as the four-argument constructor, but also writes debug lines to log.
+		/// </summary>
+		public Stabilizer(Node localNode, String parentName, ArrayList childNode, MessageHistory mh, DebugLog log) : this(localNode, parentName, childNode, mh)
+		{
+			LOG=log;
+			DEBUGGING=true;
+		}
+
+		public Stabilizer(Node localNode, String parentName, ArrayList childNode, MessageHistory mh)
+		{
+			// All per-child arrays are sized once from the child count; children added to the list
+			// later have no slot.
+			int cSize=childNode.Count;
+			this.localNode=localNode;
+			this.parentName=parentName;
+			this.childNode=childNode;
+			this.mHist=mh;
+
+			state=new bool[cSize];
+			epoch=new long[cSize];
+			sent=new int[cSize];
+			v=new int[cSize];
+            firstTime=new bool[cSize];
+			
+
+			// create and init
+			for(int i=0;i<cSize;i++)
+			{
+				state[i]=false;
+				epoch[i]=0;
+				sent[i]=0;
+				v[i]=0;
+                firstTime[i]=true;
+			}
+
+			// register for RequestEvent
+			RequestEvent+=new RequestEventHandler(requestEventHandler);
+
+			// Runs schedule on a lowest-priority background thread, so it never keeps the process
+			// alive on exit.
+			Thread schedThread=new Thread(new ThreadStart(schedule));
+			schedThread.IsBackground=true;
+			schedThread.Priority=ThreadPriority.Lowest;
+			schedThread.Start();
+		}
+
+		private Stabilizer()
+		{
+		}
+
+		public bool nodeIsWaiting()
+		{
+			return localNode.IsRequesting;
+		}
+
+		protected void OnRequestEvent(RequestEventArgs e)
+		{
+			if(RequestEvent!=null) 
+				RequestEvent(this, e);
+		}
+
+		//returns the position of the child named name, or -1 if it is not a child
+		private int getChildIndex(string name)
+		{
+			for(int i=0;i<childNode.Count;i++)
+				if(((string)childNode[i]).Equals(name))
+					return i;
+			return -1;
+		}
+
+		//returns the proxy for the node identified by nodeName
+		private Node getNodeProxy(string nodeName)
+		{
+			ProxyIdentifier proxyId=Configuration.getInstance().getProxyIdentifier(nodeName);
+			return (Node)ProxyCache.getProxy(proxyId);
+		}
+
+		//returns the proxy for the stabilizer hosted with the node identified by nodeName
+		private Stabilizer getStabProxy(string nodeName)
+		{
+			ProxyIdentifier nodeId=Configuration.getInstance().getProxyIdentifier(nodeName);
+			// The stabilizer proxy is registered under the node name plus "Stab" at that node's
+			// own endpoint, so the node must already be configured.
+			ProxyIdentifier stabId=Configuration.getInstance().getProxyIdentifier(nodeName+"Stab", nodeId.EndPoint.Address, nodeId.EndPoint.Port);
+			return (Stabilizer)ProxyCache.getProxy(stabId);
+		}
+
+		// called when RequestEvent is fired
+		private void requestEventHandler(object sender, RequestEventArgs e)
+		{
+			Node destNode=e.Destination;
+			string sourceName=e.Source;
+			string reqsterName=e.Requester;
+			string mtxName=e.MutexName;
+			if(DEBUGGING) LOG.write("Stabilizer.requestEventHandler dest="+destNode.Name+" source="+sourceName+" requester="+reqsterName+" mtxName="+mtxName);
+			// Named mutexes are shared across processes on the machine, so one name per sender and
+			// destination pair serializes requests along that link.
+			Mutex nodeMutex=new Mutex(false, mtxName);
+			try
+			{
+				// A request that waits over 60 seconds is dropped without being sent and without
+				// touching the message history.
+				if(!nodeMutex.WaitOne(60000, true)) //time-out after 60 seconds
+				{
+					if(DEBUGGING) LOG.write("Stabilizer.requestEventHandler BUSY_mutex="+mtxName);
+					return;
+				}
+				//Proceed after obtaining mutex:
+				try
+				{
+					destNode.requestResource(sourceName, reqsterName);
+				}
+				catch(Exception ex) 
+				{
+					if(DEBUGGING) LOG.write("Stabilizer.requestEventHandler "+ex.Message+" "+ex.StackTrace);
+				}
+				nodeMutex.ReleaseMutex();
+
+				// Reached even when the remote call threw, because that exception is caught above.
+				mHist.decrChildSnd(destNode.Name); //transmit successful
+			}
+			finally //always executed, even on exception
+			{
+				if(nodeMutex != null) //if not disposed already
+					nodeMutex.Dispose();
+			}
+		}
+	} // end class Stabilizer
+} // end namespace
