@@ -5,7 +5,6 @@ using FENVIVIK.DRSS.Platform.MethodInvocation;
 using FENVIVIK.DRSS.Platform.Messaging;
 using FENVIVIK.DRSS.Platform.Messaging.Interception;
 using FENVIVIK.DRSS.Platform.Messaging.Transport;
-using FENVIVIK.DRSS.Platform.StubsAndSkeletons;
 
 namespace FENVIVIK.Arrow.Interception
 {

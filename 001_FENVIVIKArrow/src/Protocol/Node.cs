@@ -5,15 +5,12 @@ using System.Diagnostics;
 using System.Threading;
 
 using FENVIVIK.DRSS;
-using FENVIVIK.DRSS.Statistics;
 using FENVIVIK.DRSS.ManagedObjects;
-using FENVIVIK.DRSS.ActiveObjects;
 using FENVIVIK.DRSS.Platform;
 using FENVIVIK.DRSS.Platform.MethodInvocation;
 using FENVIVIK.DRSS.Platform.Messaging;
 using FENVIVIK.DRSS.Platform.Messaging.Interception;
 using FENVIVIK.DRSS.Platform.Messaging.Transport;
-using FENVIVIK.DRSS.Platform.StubsAndSkeletons;
 
 using FENVIVIK.Arrow.Protocol;
 using FENVIVIK.Arrow.Protocol.Proxies;

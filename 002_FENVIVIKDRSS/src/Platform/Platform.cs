@@ -16,7 +16,7 @@ namespace FENVIVIK.DRSS.Platform
 	public class Platform : MarshalByRefObject
 	{
 		#region Fields & Constants
-		public static Guid PLATFORM_ID;
+		public static Guid PLATFORM_ID = new Guid("00000000-0000-0000-0000-000000000001");
 
 		private TransportLayer					tlTransportLayer;
 		private PlatformInterceptorChainRegistry picRegistry;

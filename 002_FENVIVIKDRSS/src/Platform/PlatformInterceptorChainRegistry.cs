@@ -23,7 +23,7 @@ namespace FENVIVIK.DRSS.Platform
     /// <summary>
     /// Static, so the value is shared by all registry instances.
     /// </summary>
-    public static Guid IC_REGISTRY_ID;
+    public static Guid IC_REGISTRY_ID = new Guid("00000000-0000-0000-0000-000000000002");
  
     // Platform and transport layer
     private Platform plaLocalPlatform;

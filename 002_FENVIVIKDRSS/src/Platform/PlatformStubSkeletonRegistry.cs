@@ -117,7 +117,7 @@ namespace FENVIVIK.DRSS.Platform
         /// This identifier ensures that there is no naming conflict between the registry
         /// and user objects.
         /// </summary>
-        public static Guid SS_REGISTRY_ID;
+        public static Guid SS_REGISTRY_ID = new Guid("00000000-0000-0000-0000-000000000003");
 
         /// <summary>
         /// Reference to the local platform, used during event handling.

@@ -5,13 +5,12 @@ using FENVIVIK.DRSS.Platform.MethodInvocation;
 using FENVIVIK.DRSS.Platform.Messaging;
 using FENVIVIK.DRSS.Platform.Messaging.Interception;
 using FENVIVIK.DRSS.Platform.Messaging.Transport;
-using FENVIVIK.DRSS.Platform.StubsAndSkeletons;
 
 using FENVIVIK.Arrow.Protocol;
 
 namespace FENVIVIK.Arrow.Interception.Stabilization
 {
-	public class StabSInterceptor : SendInterceptor
+	public partial class StabSInterceptor : SendInterceptor
 	{
 		private string localName;
 		private MessageHistory msgHist;

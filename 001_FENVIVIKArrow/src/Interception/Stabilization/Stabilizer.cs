@@ -5,15 +5,12 @@ using System.Threading;
 using System.Net;
 
 using FENVIVIK.DRSS;
-using FENVIVIK.DRSS.Statistics;
 using FENVIVIK.DRSS.ManagedObjects;
-using FENVIVIK.DRSS.ActiveObjects;
 using FENVIVIK.DRSS.Platform;
 using FENVIVIK.DRSS.Platform.MethodInvocation;
 using FENVIVIK.DRSS.Platform.Messaging;
 using FENVIVIK.DRSS.Platform.Messaging.Interception;
 using FENVIVIK.DRSS.Platform.Messaging.Transport;
-using FENVIVIK.DRSS.Platform.StubsAndSkeletons;
 using FENVIVIK.DRSS.Util;
 
 using FENVIVIK.Arrow.Protocol;
@@ -98,6 +95,73 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 		public bool nodeIsWaiting()
 		{
 			return localNode.IsRequesting;
+		}
+
+		/// <summary>
+		/// Called by StabRInterceptor for every incoming requestResource. A find from the parent is
+		/// counted; returns false when the node already points back at the sender, because that
+		/// find repeats one that already arrived.
+		/// </summary>
+		public bool receiveFind(string sourceName, string requesterName)
+		{
+			if(DEBUGGING) LOG.write("Stabilizer.receiveFind("+sourceName+","+requesterName+")");
+			if(sourceName.Equals(parentName))
+			{
+				mHist.incrParentRcv();
+				mHist.setRequesterName(sourceName, requesterName);
+			}
+			return !sourceName.Equals(localNode.Link);
+		}
+
+		/// <summary>
+		/// Called by the parent's stabilizer; answers with the number of finds received from the
+		/// parent.
+		/// </summary>
+		public int receiveObserver(string senderName)
+		{
+			return mHist.getParentRcv();
+		}
+
+		/// <summary>
+		/// Every few seconds compares, for each child, the finds sent to it with the finds its
+		/// stabilizer has received. A find in flight is missing for one round at most, so a
+		/// shortfall that stays unchanged for two rounds is a lost find, and it is sent again once.
+		/// </summary>
+		private void schedule()
+		{
+			while(true)
+			{
+				Thread.Sleep(2000);
+				for(int i=0;i<childNode.Count;i++)
+				{
+					string child=(string)childNode[i];
+					try
+					{
+						int rcv=getStabProxy(child).receiveObserver(localNode.Name);
+						int snd=mHist.getChildSnd(child);
+						if(DEBUGGING && firstTime[i]) LOG.write("Stabilizer.schedule child="+child+" answers");
+						firstTime[i]=false;
+						epoch[i]++;
+						if(snd>rcv && state[i] && sent[i]==snd && v[i]==rcv)
+						{
+							if(DEBUGGING) LOG.write("Stabilizer.schedule round="+epoch[i]+" lost find to "+child+", sending again");
+							state[i]=false;
+							OnRequestEvent(new RequestEventArgs(getNodeProxy(child), localNode.Name,
+								mHist.getRequesterName(child), localNode.Name+"_"+child));
+						}
+						else
+						{
+							state[i]=snd>rcv;
+							sent[i]=snd;
+							v[i]=rcv;
+						}
+					}
+					catch(Exception ex)
+					{
+						if(DEBUGGING) LOG.write("Stabilizer.schedule child="+child+" "+ex.Message);
+					}
+				}
+			}
 		}
 
 		protected void OnRequestEvent(RequestEventArgs e)

@@ -69,10 +69,11 @@ namespace FENVIVIK.Arrow.Protocol.Proxies
 					FENVIVIK.DRSS.ManagedObjects.ManagedObjectInformation moi=(FENVIVIK.DRSS.ManagedObjects.ManagedObjectInformation)enumer.Current;
 					PlatformHostedObjectAddress paddr=new PlatformHostedObjectAddress(id.EndPoint, moi.ObjectID);
 														
-					// The first proxy only discovers the runtime type; the second is built with
-					// the interceptor guids so calls through it pass the interceptor chain.
+					// The first proxy only discovers the runtime type (GetType invoked through
+					// reflection is sent to the remote object); the second is built with the
+					// interceptor guids so calls through it pass the interceptor chain.
 					object nodeProxy=localPla.StubSkeletonRegistry.GetActiveObjectProxy(paddr, typeof(MarshalByRefObject));
-					nodeProxy=localPla.StubSkeletonRegistry.GetActiveObjectProxy(paddr, nodeProxy.GetType(), sicGuid, ricGuid); 
+					nodeProxy=localPla.StubSkeletonRegistry.GetActiveObjectProxy(paddr, (Type)typeof(object).GetMethod("GetType").Invoke(nodeProxy, null), sicGuid, ricGuid); 
 
 					proxy.Add(id, nodeProxy);
 					return nodeProxy;

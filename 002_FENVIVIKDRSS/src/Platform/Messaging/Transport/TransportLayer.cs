@@ -20,7 +20,10 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 
 		public TransportLayer(int intPortNumber, int intSocketActionTimeout, int intSocketInactivityTimeout)
 		{
-			IPHostEntry iphostEntry = Dns.Resolve(Dns.GetHostName());
+			// The address other platforms answer to: the host named by the "PlatformHostName"
+			// application setting when it is set, else this machine's own name.
+			string strHostName = System.Configuration.ConfigurationManager.AppSettings["PlatformHostName"];
+			IPHostEntry iphostEntry = Dns.Resolve(strHostName != null ? strHostName : Dns.GetHostName());
 			ipeLocalEndPoint = new IPEndPoint(iphostEntry.AddressList[0], intPortNumber);
 
 			ldrLocalRouter = new LocalDeliveryRouter();
