@@ -73,11 +73,18 @@ namespace FENVIVIK.DVI.GUI
 			sciSendChains.SystemEvent    += new SystemEventDelegate(SystemEvent_Handler);
 			rciReceiveChains.SystemEvent += new SystemEventDelegate(SystemEvent_Handler);
 
-			new ActiveObjectsControlInitializer(ctrActiveObjects, pssRemoteRegistry).InitializeControl();
-			new ProxyObjectsControlInitializer(ctrProxyObjects, pssRemoteRegistry).InitializeControl();
-			sciSendChains.InitializeControl();
-			rciReceiveChains.InitializeControl();
-			ctrCallTracking.InitializeControl(clCallLog);
+			ActiveObjectsControlInitializer aciActiveObjects = new ActiveObjectsControlInitializer(ctrActiveObjects, pssRemoteRegistry);
+			ProxyObjectsControlInitializer  pciProxyObjects  = new ProxyObjectsControlInitializer(ctrProxyObjects, pssRemoteRegistry);
+
+			// The pages fill their lists on this window's thread, so they start once the window exists.
+			Load += delegate
+			{
+				aciActiveObjects.InitializeControl();
+				pciProxyObjects.InitializeControl();
+				sciSendChains.InitializeControl();
+				rciReceiveChains.InitializeControl();
+				ctrCallTracking.InitializeControl(clCallLog);
+			};
 
 			Text = "DVI - " + ipeRemotePlatform;
 		}
@@ -107,7 +114,10 @@ namespace FENVIVIK.DVI.GUI
 
 		private void SystemEvent_Handler(Object objSource, SystemEventArgs seaArgs)
 		{
-			lbMessages.Items.Insert(0, DateTime.Now.ToLongTimeString() + " " + seaArgs.Message);
+			string strMessage = DateTime.Now.ToLongTimeString() + " " + seaArgs.Message;
+
+			// Messages arrive on the pages' worker threads; the list is changed on its own thread.
+			BeginInvoke((MethodInvoker)delegate { lbMessages.Items.Insert(0, strMessage); });
 		}
 
 		///////////////////////////////////////////////////////////////////////////////////

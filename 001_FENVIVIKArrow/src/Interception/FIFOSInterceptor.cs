@@ -29,17 +29,10 @@ namespace FENVIVIK.Arrow.Interception
 				FENVIVIK.DRSS.Platform.MethodInvocation.MethodCallInformation mci=(FENVIVIK.DRSS.Platform.MethodInvocation.MethodCallInformation)mcl.LayerContent;
 				if(mci.MethodName.Equals("requestResource")) //filter the message
 				{
-					// The old call layer is removed before the new one is pushed, so the stack
-					// depth stays the same.
-					msg.MessageContent.Pop();
-					string newName="requestResource";
-					Type[] paramTypes=new Type[2] {typeof(string), typeof(string)};
-					// Both arguments are cast to string, so a non-string argument throws
-					// InvalidCastException here.
-					object[] args=new Object[2] {"XXX"+(string)((object[])mci.Arguments)[0], (string)((object[])mci.Arguments)[1]};
-					MethodCallInformation newMci=new MethodCallInformation(newName, paramTypes, args);
-					mcl=new MessageContentLayer(newMci, mcl.ContentProviderID);
-					msg.MessageContent.Push(mcl);
+					// The source name is rewritten in the call's own argument array, so the call
+					// keeps its invocation ID and its result still reaches the caller. A
+					// non-string argument throws InvalidCastException here.
+					mci.Arguments[0]="XXX"+(string)mci.Arguments[0];
 				}
 			}
 		}

@@ -146,9 +146,9 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 				// ask the delegate we're bound to for another compilation of
 				// managed objects
 				IEnumerator enuManagedObjects = DLG_ProduceManagedObjects();
-				// The enumerator is handed straight to the list view, so it is consumed here on
-				// the worker thread, not on the thread that called RefreshManagedObjects.
-				mlvManagedObjects.RefreshManagedObjects(enuManagedObjects);
+				// The list view is filled on the thread that owns its window; filling it from this
+				// worker thread races the window's own layout.
+				Invoke((MethodInvoker)delegate { mlvManagedObjects.RefreshManagedObjects(enuManagedObjects); });
 
 				RaiseSystemEvent("View last refreshed " + DateTime.Now + ".");
 			}

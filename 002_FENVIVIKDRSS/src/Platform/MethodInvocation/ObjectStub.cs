@@ -121,12 +121,10 @@ namespace FENVIVIK.DRSS.Platform.MethodInvocation
 		{
 			ArrayList aloList = new ArrayList();
 			
+			//The return message takes the arguments by position, with the out values in their places.
 			for(int i = 0; i < piParameters.Length; i++)
 			{
-				if(piParameters[i].IsOut)
-				{
-					aloList.Add(objArguments[i]);
-				}
+				aloList.Add(piParameters[i].IsOut ? objArguments[i] : null);
 			}
 			
 			return aloList.ToArray();
