@@ -146,9 +146,10 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 				// ask the delegate we're bound to for another compilation of
 				// managed objects
 				IEnumerator enuManagedObjects = DLG_ProduceManagedObjects();
-				// The list view is filled on the thread that owns its window; filling it from this
-				// worker thread races the window's own layout.
-				Invoke((MethodInvoker)delegate { mlvManagedObjects.RefreshManagedObjects(enuManagedObjects); });
+				// The list view is filled on the thread of the form's window (a page not shown yet
+				// has no window of its own); filling it from this worker thread races the window's
+				// own text layout.
+				FindForm().Invoke((MethodInvoker)delegate { mlvManagedObjects.RefreshManagedObjects(enuManagedObjects); });
 
 				RaiseSystemEvent("View last refreshed " + DateTime.Now + ".");
 			}

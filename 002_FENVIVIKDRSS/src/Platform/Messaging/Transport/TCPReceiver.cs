@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.IO;
@@ -127,6 +128,13 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 					if (ReceiveExceptionEvent != null)
 					{
 						ReceiveExceptionEvent(this, new ExceptionEventArgs(e));
+					}
+
+					// The stream has ended (the sender closed the connection): every further read fails
+					// at once, so the connection is closed rather than read again until it times out.
+					if (e is SerializationException)
+					{
+						boolInactive = true;
 					}
 				}
 
