@@ -30,7 +30,8 @@ namespace FENVIVIK.Tests
 
 		private Calculator StartTarget(int intPort)
 		{
-			string strDirectory = TestSupport.BaseDirectory;
+			// The window loads its icons from the working directory.
+			Environment.CurrentDirectory = TestSupport.BaseDirectory;
 			frm = new NodeForm(0, 0);
 			plaTarget = TestSupport.StartPlatform(intPort, 5000);
 			plaCaller = TestSupport.StartPlatform(intPort + 1, 1000);
@@ -119,7 +120,7 @@ namespace FENVIVIK.Tests
 		[Fact]
 		public void StabilizerCountsFindsFromItsParentAndRefusesRepeats()
 		{
-			string strDirectory = TestSupport.BaseDirectory;
+			Environment.CurrentDirectory = TestSupport.BaseDirectory;
 			NodeForm frmNode = new NodeForm(0, 0);
 			Node node = new Node("B", "A", new ArrayList { "A", "C" }, null, false, ref frmNode);
 			Stabilizer stab = new Stabilizer(node, "C", new ArrayList { "A" }, new MessageHistory(new ArrayList { "A" }, "B", "C"));

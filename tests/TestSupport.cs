@@ -126,11 +126,7 @@ namespace FENVIVIK.Tests
 		/// </summary>
 		public static string BaseDirectory
 		{
-			get
-			{
-				Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-				return AppDomain.CurrentDomain.BaseDirectory;
-			}
+			get { return AppDomain.CurrentDomain.BaseDirectory; }
 		}
 	}
 
@@ -175,7 +171,6 @@ namespace FENVIVIK.Tests
 			plaTest = TestSupport.StartPlatform(intFirstPort + 9, 60000);
 			for (int i = 0; i < 3; i++)
 			{
-				int intPort = intFirstPort + i;
 				string strName = strNames[i];
 				Assert.True(TestSupport.WaitUntil(delegate { return Node(strName) != null; }, 30000), "node " + strName + " did not start");
 			}
