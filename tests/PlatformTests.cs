@@ -105,8 +105,8 @@ namespace FENVIVIK.Tests
 			alChains.Sort();
 			Assert.Equal(new ArrayList { "Default", "Mine" }, alChains);
 			Assert.Equal("Mine", picRegistry.GetSIChain(guiChain).Name);
-			Assert.Equal(1, TestSupport.Names(picRegistry.GetMatchingSIChains("Mine")).Count);
-			Assert.Equal(0, TestSupport.Names(picRegistry.GetMatchingSIChains("mine")).Count);
+			Assert.Single(TestSupport.Names(picRegistry.GetMatchingSIChains("Mine")));
+			Assert.Empty(TestSupport.Names(picRegistry.GetMatchingSIChains("mine")));
 			Assert.False(picRegistry.GetSIChainElements(guiChain).MoveNext());
 
 			// A chain with a dependent, and the default chains, stay.
@@ -190,7 +190,7 @@ namespace FENVIVIK.Tests
 			Assert.True(enuProxies.MoveNext());
 			Guid guiProxy = ((ManagedObjectInformation)enuProxies.Current).ObjectID;
 			Assert.Equal(2, pssRegistry.GetProxyDependencies(guiProxy).Count);
-			Assert.Equal(1, TestSupport.Names(pssRegistry.GetMatchingProxies(pssRegistry.GetProxy(guiProxy).Name)).Count);
+			Assert.Single(TestSupport.Names(pssRegistry.GetMatchingProxies(pssRegistry.GetProxy(guiProxy).Name)));
 
 			pssRegistry.UnregisterActiveObject(guiObject);
 			Assert.Throws<InvalidObjectIDException>(delegate { pssRegistry.GetActiveObject(guiObject); });
