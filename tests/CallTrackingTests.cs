@@ -22,19 +22,15 @@ namespace FENVIVIK.Tests
 			PlatformHostedObjectAddress phoCallLog = new PlatformHostedObjectAddress(TestSupport.EndPoint(9412),
 				plaCaller.StubSkeletonRegistry.RegisterActiveObject("CallLog", "", null, clCallLog));
 
-			IEnumerator enuDefault = plaTarget.InterceptorChainRegistry.GetMatchingRIChains("Default");
-			enuDefault.MoveNext();
-			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(((ManagedObjectInformation)enuDefault.Current).ObjectID, 0,
+			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(TestSupport.DefaultRIC(plaTarget), 0,
 				typeof(CallTrackingReceiveInterceptor), phoCallLog);
 			// The send interceptor's own calls to the log go through the default send chain, so it
 			// sits on a chain of its own.
 			Guid guiChain = plaCaller.InterceptorChainRegistry.RegisterSIChain("Tracked", "", null);
 			plaCaller.InterceptorChainRegistry.RegisterSendInterceptor(guiChain, 0, typeof(CallTrackingSendInterceptor), phoCallLog);
-			IEnumerator enuCallerDefault = plaCaller.InterceptorChainRegistry.GetMatchingRIChains("Default");
-			enuCallerDefault.MoveNext();
 			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, new Calculator());
 			Calculator calProxy = (Calculator)plaCaller.StubSkeletonRegistry.GetActiveObjectProxy(new PlatformHostedObjectAddress(TestSupport.EndPoint(9411), guiTarget),
-				typeof(Calculator), guiChain, ((ManagedObjectInformation)enuCallerDefault.Current).ObjectID);
+				typeof(Calculator), guiChain, TestSupport.DefaultRIC(plaCaller));
 
 			Assert.Equal(9, calProxy.Add(4, 5));
 

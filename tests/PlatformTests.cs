@@ -114,9 +114,7 @@ namespace FENVIVIK.Tests
 			Guid guiObject = pla.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, guiChain, guiRIChain, new Calculator());
 			Assert.Equal(new ArrayList { "Calc" }, TestSupport.Names(picRegistry.GetSIChainDependents(guiChain)));
 			Assert.Throws<DependencyViolationException>(delegate { picRegistry.UnregisterSIChain(guiChain); });
-			IEnumerator enuDefault = picRegistry.GetMatchingRIChains("Default");
-			enuDefault.MoveNext();
-			Assert.Throws<DependencyViolationException>(delegate { picRegistry.UnregisterRIChain(((ManagedObjectInformation)enuDefault.Current).ObjectID); });
+			Assert.Throws<DependencyViolationException>(delegate { picRegistry.UnregisterRIChain(TestSupport.DefaultRIC(pla)); });
 
 			pla.StubSkeletonRegistry.UnregisterActiveObject(guiObject);
 			picRegistry.UnregisterSIChain(guiChain);
@@ -147,13 +145,9 @@ namespace FENVIVIK.Tests
 			Guid guiRIChain = plaTarget.InterceptorChainRegistry.RegisterRIChain("Untag", "", null);
 			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor));
 			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor));
-			IEnumerator enuDefault = plaTarget.InterceptorChainRegistry.GetMatchingSIChains("Default");
-			enuDefault.MoveNext();
-			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, ((ManagedObjectInformation)enuDefault.Current).ObjectID, guiRIChain, new Calculator());
-			IEnumerator enuCallerDefault = picCaller.GetMatchingRIChains("Default");
-			enuCallerDefault.MoveNext();
+			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, TestSupport.DefaultSIC(plaTarget), guiRIChain, new Calculator());
 			Calculator calProxy = (Calculator)plaCaller.StubSkeletonRegistry.GetActiveObjectProxy(new PlatformHostedObjectAddress(TestSupport.EndPoint(9405), guiTarget),
-				typeof(Calculator), guiChain, ((ManagedObjectInformation)enuCallerDefault.Current).ObjectID);
+				typeof(Calculator), guiChain, TestSupport.DefaultRIC(plaCaller));
 			TagSendInterceptor.alOrder.Clear();
 			Assert.Equal(7, calProxy.Add(3, 4));
 			Assert.Equal(new ArrayList { "first", "second" }, TagSendInterceptor.alOrder);
@@ -205,15 +199,11 @@ namespace FENVIVIK.Tests
 			Platform plaTarget = TestSupport.StartPlatform(9408, 5000);
 			Platform plaCaller = TestSupport.StartPlatform(9409, 15000);
 			Guid guiRIChain = plaTarget.InterceptorChainRegistry.RegisterRIChain("Untag", "", null);
-			IEnumerator enuDefault = plaTarget.InterceptorChainRegistry.GetMatchingSIChains("Default");
-			enuDefault.MoveNext();
-			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, ((ManagedObjectInformation)enuDefault.Current).ObjectID, guiRIChain, new Calculator());
+			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, TestSupport.DefaultSIC(plaTarget), guiRIChain, new Calculator());
 			Guid guiChain = plaCaller.InterceptorChainRegistry.RegisterSIChain("Tag", "", null);
 			plaCaller.InterceptorChainRegistry.RegisterSendInterceptor(guiChain, 0, typeof(TagSendInterceptor), "tag");
-			IEnumerator enuCallerDefault = plaCaller.InterceptorChainRegistry.GetMatchingRIChains("Default");
-			enuCallerDefault.MoveNext();
 			Calculator calProxy = (Calculator)plaCaller.StubSkeletonRegistry.GetActiveObjectProxy(new PlatformHostedObjectAddress(TestSupport.EndPoint(9408), guiTarget),
-				typeof(Calculator), guiChain, ((ManagedObjectInformation)enuCallerDefault.Current).ObjectID);
+				typeof(Calculator), guiChain, TestSupport.DefaultRIC(plaCaller));
 
 			string strResult = null;
 			Thread thdCall = new Thread(delegate() { strResult = calProxy.Echo("late"); });
