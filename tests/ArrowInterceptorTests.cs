@@ -137,6 +137,29 @@ namespace FENVIVIK.Tests
 		}
 
 		[Fact]
+		public void NodeThatReachesNoOtherNodeKeepsItsState()
+		{
+			Environment.CurrentDirectory = TestSupport.BaseDirectory;
+			NodeForm frmNode = new NodeForm(0, 0);
+			DebugLog dlLog = new DebugLog(Path.Combine(TestSupport.BaseDirectory, "t-unreachable.debug"));
+
+			// Without a configuration no proxy of B can be had, so the holder's handover fails and
+			// the resource stays with it.
+			Node nodeA = new Node("A", "A", new ArrayList { "B" }, null, true, ref frmNode, dlLog);
+			nodeA.requestResource("B", "B");
+			Assert.Equal("A", nodeA.Link);
+			Label lblHasResource = null;
+			foreach (Control ctl in frmNode.Controls)
+				if (ctl is Label && ctl.TabIndex == 3) lblHasResource = (Label)ctl;
+			Assert.Equal("YES", lblHasResource.Text);
+
+			// A request toward a node that cannot be reached is logged, not thrown at the caller.
+			Node nodeC = new Node("C", "B", new ArrayList { "B" }, null, false, ref frmNode, dlLog);
+			Assert.Null(Record.Exception(delegate { nodeC.startRequest(); }));
+			frmNode.Close();
+		}
+
+		[Fact]
 		public void LogQueueKeepsTheLastMessagesNewestFirst()
 		{
 			LogQueue lqMessages = new LogQueue(20);

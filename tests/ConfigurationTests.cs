@@ -65,6 +65,8 @@ namespace FENVIVIK.Tests
 			htIps["B"] = "127.0.0.1"; htPorts["B"] = "9002";
 			htIps["A"] = "127.0.0.1"; htPorts["A"] = "9002";
 			htIps["C"] = "127.0.0.1"; htPorts["C"] = "9003";
+			// A host that does not resolve has no address, and matches no end point.
+			htIps["D"] = "no-such-node.invalid"; htPorts["D"] = "9002";
 			Configuration cfg = Configuration.getInstance(htIps, htPorts, "A");
 			Assert.Same(cfg, Configuration.getInstance());
 

@@ -1,8 +1,12 @@
 using System;
 using System.Collections;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
+using FENVIVIK.CallTracking;
 using FENVIVIK.DRSS.Platform;
+using FENVIVIK.DRSS.Platform.MethodInvocation;
 using FENVIVIK.DVI.GUI;
 using FENVIVIK.DVI.GUI.CallTracking;
 using FENVIVIK.DVI.GUI.ManagedObjects;
@@ -35,6 +39,33 @@ namespace FENVIVIK.Tests
 			foreach (ListViewItem lvi in ((ListView)Find(ctlPage, typeof(ListView), null)).Items) alRows.Add(lvi.Text);
 			alRows.Sort();
 			return alRows;
+		}
+
+		[Fact]
+		public void ClickOnTheCentreOfADotShowsItsCall()
+		{
+			Form frmTrace = new Form();
+			CallTraceControl ctcTrace = new CallTraceControl();
+			ctcTrace.Size = new Size(301, 90);
+			frmTrace.Controls.Add(ctcTrace);
+			frmTrace.Show();
+			PlatformHostedObjectAddress phoTarget = new PlatformHostedObjectAddress(TestSupport.EndPoint(9461), Guid.NewGuid());
+			MethodCallInformation mciCall = new MethodCallInformation("Echo", new Type[] { typeof(string) }, new object[] { null });
+			ctcTrace.UpdateTrace(new object[] { new CallLogEntry(phoTarget, phoTarget, mciCall, DateTime.Now.AddMilliseconds(-15000)) });
+			ctcTrace.Refresh();
+			Application.DoEvents();
+
+			// Halfway through the 30 s trace, the dot of diameter 30 is centred at (150, 45).
+			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ctcTrace, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 150, 45, 0) });
+			Form frmDialog = null;
+			foreach (Form frmOpen in Application.OpenForms)
+				if (frmOpen is MethodCallDialog) frmDialog = frmOpen;
+			Assert.NotNull(frmDialog);
+			ListView lvArguments = (ListView)Find(frmDialog, typeof(ListView), null);
+			Assert.Equal("System.String", lvArguments.Items[0].Text);
+			Assert.Equal("", lvArguments.Items[0].SubItems[1].Text);
+			frmDialog.Close();
+			frmTrace.Close();
 		}
 
 		[Fact]

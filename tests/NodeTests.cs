@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 
 using FENVIVIK.Arrow.Protocol;
@@ -54,6 +55,19 @@ namespace FENVIVIK.Tests
 			nodeC.startRequest();
 			nodeA.startRequest();
 			Assert.True(TestSupport.WaitUntil(delegate { return nodeA.Link == "A" && nodeB.Link == "A" && nodeC.Link == "B" && !nodeA.IsRequesting; }, 15000));
+		}
+
+		[Fact]
+		public void NodeWithoutANodeFileShowsAMessage()
+		{
+			ProcessStartInfo psiNode = new ProcessStartInfo("mono", "FENVIVIK.Arrow.exe 10 10 -debug");
+			psiNode.WorkingDirectory = TestSupport.BaseDirectory;
+			psiNode.UseShellExecute = false;
+			Process prcNode = Process.Start(psiNode);
+			// The message box holds the program open; without it the program would end at once.
+			bool bolEnded = prcNode.WaitForExit(8000);
+			if (!bolEnded) prcNode.Kill();
+			Assert.False(bolEnded);
 		}
 
 		[Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 
@@ -16,28 +18,32 @@ namespace FENVIVIK.Tests
 {
 	public class TagSendInterceptor : SendInterceptor
 	{
-		public static readonly Guid TAG_ID = new Guid("5a1e0000-0000-0000-0000-000000000001");
 		public static ArrayList alOrder = ArrayList.Synchronized(new ArrayList());
 		private string strTag;
+
+		/// <summary>
+		/// Each tag has a content provider ID of its own.
+		/// </summary>
+		public static Guid TagID(string strTag) { return new Guid(strTag.GetHashCode(), 0, 0, new byte[8]); }
 
 		public TagSendInterceptor(string strTag) : base("Tag_" + strTag, "Pushes a tag layer.", null)
 		{
 			this.strTag = strTag;
-			guiContentProviderID = TAG_ID;
+			guiContentProviderID = TagID(strTag);
 		}
 
 		public override void InterceptMessage(int intThreadID, ref Message msg)
 		{
 			alOrder.Add(strTag);
-			msg.MessageContent.Push(new MessageContentLayer(strTag, TAG_ID));
+			msg.MessageContent.Push(new MessageContentLayer(strTag, guiContentProviderID));
 		}
 	}
 
 	public class TagReceiveInterceptor : ReceiveInterceptor
 	{
-		public TagReceiveInterceptor() : base("Tag", "Pops a tag layer.", null)
+		public TagReceiveInterceptor(string strTag) : base("Tag", "Pops a tag layer.", null)
 		{
-			guiContentConsumerID = TagSendInterceptor.TAG_ID;
+			guiContentConsumerID = TagSendInterceptor.TagID(strTag);
 		}
 
 		public override void InterceptMessage(ref Message msg)
@@ -74,8 +80,11 @@ namespace FENVIVIK.Tests
 			Assert.Equal(3, intQuotient);
 			Assert.Equal(1, intRemainder);
 
-			Exception excThrown = Record.Exception(delegate { calProxy.Fail(); });
-			Assert.IsType<InvalidOperationException>(excThrown is TargetInvocationException ? excThrown.InnerException : excThrown);
+			int intValue = 4;
+			calProxy.Twice(ref intValue);
+			Assert.Equal(8, intValue);
+
+			Assert.IsType<InvalidOperationException>(Record.Exception(delegate { calProxy.Fail(); }));
 
 			Assert.Throws<ResponseTimeoutException>(delegate { calProxy.Sleep(3000); });
 		}
@@ -89,6 +98,10 @@ namespace FENVIVIK.Tests
 
 			Assert.Equal("calc@9403:x", ((Calculator)TestSupport.Proxy(plaTarget, 9403, guiWithPlatform, typeof(Calculator))).Echo("x"));
 			Assert.Equal("offset 4:x", ((Calculator)TestSupport.Proxy(plaTarget, 9403, guiAlone, typeof(Calculator))).Echo("x"));
+
+			// A constructor that throws is not tried again with the arguments alone.
+			Exception excThrown = Assert.Throws<TargetInvocationException>(delegate { plaTarget.StubSkeletonRegistry.RegisterActiveObject("F", "", null, typeof(Calculator), ""); });
+			Assert.IsType<ArgumentException>(excThrown.InnerException);
 		}
 
 		[Fact]
@@ -128,7 +141,7 @@ namespace FENVIVIK.Tests
 		public void InterceptorsRunInIndexOrderAndAreTypeChecked()
 		{
 			Platform plaTarget = TestSupport.StartPlatform(9405, 5000);
-			Platform plaCaller = TestSupport.StartPlatform(9406, 5000);
+			Platform plaCaller = TestSupport.StartPlatform(9406, 1000);
 			PlatformInterceptorChainRegistry picCaller = plaCaller.InterceptorChainRegistry;
 			ArrayList alEvents = new ArrayList();
 			picCaller.SIRegisteredEvent += delegate(object objSource, InterceptorRegisteredEventArgs irArgs) { alEvents.Add("+" + irArgs.Index); };
@@ -141,10 +154,10 @@ namespace FENVIVIK.Tests
 			Assert.Throws<InvalidInterceptorTypeException>(delegate { picCaller.RegisterSendInterceptor(guiChain, 0, typeof(TagReceiveInterceptor)); });
 			Assert.Throws<InvalidObjectIDException>(delegate { picCaller.RegisterReceiveInterceptor(guiChain, 0, typeof(TagReceiveInterceptor)); });
 
-			// The receiving chain needs a consumer for each tag layer but the last one it finds.
+			// The receiving chain needs a consumer for each tag layer, in the order the layers lie.
 			Guid guiRIChain = plaTarget.InterceptorChainRegistry.RegisterRIChain("Untag", "", null);
-			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor));
-			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor));
+			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor), "first");
+			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor), "second");
 			Guid guiTarget = plaTarget.StubSkeletonRegistry.RegisterActiveObject("Calc", "", null, TestSupport.DefaultSIC(plaTarget), guiRIChain, new Calculator());
 			Calculator calProxy = (Calculator)plaCaller.StubSkeletonRegistry.GetActiveObjectProxy(new PlatformHostedObjectAddress(TestSupport.EndPoint(9405), guiTarget),
 				typeof(Calculator), guiChain, TestSupport.DefaultRIC(plaCaller));
@@ -155,6 +168,19 @@ namespace FENVIVIK.Tests
 			picCaller.UnregisterSendInterceptor(guiChain, 0);
 			Assert.Equal(new ArrayList { "Tag_second" }, TestSupport.Names(picCaller.GetSIChainElements(guiChain)));
 			Assert.Equal(new ArrayList { "+0", "+0", "-0" }, alEvents);
+
+			// An untagged call makes the second consumer pop an empty stack; the chain and the
+			// transport stay open to changes afterwards.
+			Calculator calUntagged = (Calculator)TestSupport.Proxy(plaCaller, 9405, guiTarget, typeof(Calculator));
+			Assert.Throws<ResponseTimeoutException>(delegate { calUntagged.Add(1, 1); });
+			Thread thdChange = new Thread(delegate()
+			{
+				plaTarget.InterceptorChainRegistry.UnregisterReceiveInterceptor(guiRIChain, 0);
+				plaTarget.StubSkeletonRegistry.UnregisterActiveObject(guiTarget);
+			});
+			thdChange.IsBackground = true;
+			thdChange.Start();
+			Assert.True(thdChange.Join(5000));
 		}
 
 		[Fact]
@@ -186,7 +212,12 @@ namespace FENVIVIK.Tests
 			Assert.Equal(2, pssRegistry.GetProxyDependencies(guiProxy).Count);
 			Assert.Single(TestSupport.Names(pssRegistry.GetMatchingProxies(pssRegistry.GetProxy(guiProxy).Name)));
 
+			// An object is unregistered while a call to it is still running.
+			Thread thdCall = new Thread(delegate() { calProxy.Sleep(1000); });
+			thdCall.Start();
+			Thread.Sleep(300);
 			pssRegistry.UnregisterActiveObject(guiObject);
+			Assert.True(thdCall.Join(5000));
 			Assert.Throws<InvalidObjectIDException>(delegate { pssRegistry.GetActiveObject(guiObject); });
 			Assert.Throws<InvalidObjectIDException>(delegate { pssRegistry.UnregisterActiveObject(guiObject); });
 			Assert.Throws<InvalidObjectIDException>(delegate { pssRegistry.GetProxyDependencies(guiObject); });
@@ -213,10 +244,26 @@ namespace FENVIVIK.Tests
 			Assert.Null(strResult);
 
 			// Once a consumer for the tag layer is in the chain the retry goes through.
-			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor));
+			plaTarget.InterceptorChainRegistry.RegisterReceiveInterceptor(guiRIChain, 0, typeof(TagReceiveInterceptor), "tag");
 			Assert.True(thdCall.Join(10000));
 			Assert.Equal("late", strResult);
 			Assert.Equal(0, plaTarget.StalledMessageCount);
+		}
+
+		[Fact]
+		public void SendingToAPeerThatReadsNothingTimesOut()
+		{
+			TcpListener tlSilent = new TcpListener(IPAddress.Loopback, 9410);
+			tlSilent.Start();
+			Platform plaCaller = new Platform(9413, 1000, 120000, 1000, 1000);
+			Calculator calProxy = (Calculator)TestSupport.Proxy(plaCaller, 9410, Guid.NewGuid(), typeof(Calculator));
+
+			// The call is larger than the socket buffers, so the send stalls until its timeout.
+			Thread thdCall = new Thread(delegate() { Record.Exception(delegate { calProxy.Echo(new string('x', 20000000)); }); });
+			thdCall.IsBackground = true;
+			thdCall.Start();
+			Assert.True(thdCall.Join(20000));
+			tlSilent.Stop();
 		}
 
 		[Fact]

@@ -28,11 +28,16 @@ namespace FENVIVIK.Tests
 
 		public Calculator() { }
 		public Calculator(int intOffset) { strPrefix = "offset " + intOffset + ":"; }
-		public Calculator(Platform plaLocalPlatform, string strName) { strPrefix = strName + "@" + plaLocalPlatform.LocalEndPoint.Port + ":"; }
+		public Calculator(Platform plaLocalPlatform, string strName)
+		{
+			if (strName.Length == 0) throw new ArgumentException("A calculator needs a name.");
+			strPrefix = strName + "@" + plaLocalPlatform.LocalEndPoint.Port + ":";
+		}
 
 		public string Echo(string strText) { return strPrefix + strText; }
 		public int Add(int intA, int intB) { return intA + intB; }
 		public void Divide(int intA, int intB, out int intQuotient, out int intRemainder) { intQuotient = intA / intB; intRemainder = intA % intB; }
+		public void Twice(ref int intValue) { intValue *= 2; }
 		public void Fail() { throw new InvalidOperationException("target failed"); }
 		public void Sleep(int intMilliseconds) { Thread.Sleep(intMilliseconds); }
 		public void requestResource(string strSourceName, string strRequesterName) { alRequests.Add(strSourceName + "," + strRequesterName); }

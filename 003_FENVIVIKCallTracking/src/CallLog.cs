@@ -67,10 +67,11 @@ namespace FENVIVIK.CallTracking
 			}
 
 			// The event is raised outside the lock so slow or remote handlers do not block other
-			// loggers.
-			if (this.evtCallLoggedEvent != null)
+			// loggers; the handlers are read once, so one removed meanwhile cannot leave null.
+			CallLoggedEventDelegate evtHandlers = this.evtCallLoggedEvent;
+			if (evtHandlers != null)
 			{
-				this.evtCallLoggedEvent(this, new CallLoggedEventArgs(cleLogEntry));
+				evtHandlers(this, new CallLoggedEventArgs(cleLogEntry));
 			}
 		}
 

@@ -34,8 +34,8 @@ namespace FENVIVIK.Arrow.Demo
 		///  args should contain 3 to 7 arguments:
 		/// 0: port
 		/// 1: size of the node grid
-		/// Optional: specify the following arguments as -argName:Argument, example, -config:NodeConfig.xml
-		///         -config:Argument, Argument is the name of an xml node config file for RI.
+		/// Required: -config:Argument, Argument is the name of an xml node config file for RI, example, -config:NodeConfig.xml
+		/// Optional: specify the following arguments as -argName:Argument
 		///         -stab:Argument, Argument is the name of an xml stab config file for the stabilizer
 		///         -log:Argument, Argument is the name of an xml log config file for the log interceptor
 		///         -faulty, enables the fault injector
@@ -72,6 +72,13 @@ namespace FENVIVIK.Arrow.Demo
 					else if (args[i].Equals("-debug"))
 						DEBUGGING = true;
 					
+				// Without a node file there is no port, name or link to start the node with.
+				if (RIFName.Equals(""))
+				{
+					MessageBox.Show("No node file given, should be -config:file.xml.");
+					return;
+				}
+
 				#region Node & Stab initialization
 
 				// The form exists before the node because Node, the fault injector and the log

@@ -106,8 +106,8 @@ namespace FENVIVIK.Arrow.Protocol
 			{
 				string sPort=de.Value.ToString();
 				string sName=de.Key.ToString();
-				// A name with a port but a null IP throws NullReferenceException here.
-				if((Int32.Parse(sPort)==port) && ((IPAddress)nodeIps[sName]).Equals(ipAddr))	
+				// A name whose host did not resolve has a null IP and matches nothing.
+				if((Int32.Parse(sPort)==port) && ipAddr.Equals(nodeIps[sName]))	
 					if(retVal.Equals("") || sName.CompareTo(retVal)<0)
 						retVal=sName;
 			}

@@ -19,11 +19,17 @@ namespace FENVIVIK.Arrow.Protocol
 			{
 				try
 				{
-					// Opens the file in append mode and closes it on every call; an exception
-					// before Close leaves the writer open.
+					// Opens the file in append mode and closes it on every call, also when the
+					// write fails.
 					StreamWriter sWriter=new StreamWriter(logFileName, true);
-					sWriter.WriteLine(DateTime.Now.ToString()+" "+text);
-					sWriter.Close();
+					try
+					{
+						sWriter.WriteLine(DateTime.Now.ToString()+" "+text);
+					}
+					finally
+					{
+						sWriter.Close();
+					}
 				} 
 				catch(PathTooLongException)
 				{

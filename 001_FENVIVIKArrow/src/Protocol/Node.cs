@@ -157,36 +157,42 @@ namespace FENVIVIK.Arrow.Protocol
 			}
 			else 
 			{ // if the node has the resource and the resource is free, pass it to the requester
-				if(hasResource && isResourceFree)
+				// The consumption thread frees the resource and serves the queue under the same lock.
+				lock(this)
 				{
-					// Returning here leaves link, hasResource and the queue unchanged.
-					if(Name.Equals(requesterName)) // no need to pass the token to myself
-						return;
-					// Local state is given up before the remote assignment; if that assignment
-					// fails, neither node holds the resource.
-					HasResource=false;
-					Link=sourceName;
-					NextInQueue="";
-
-					Node reqesterNodeProxy=getNodeProxy(requesterName);
-
-					string mutexName=Name+"_"+requesterName;
-					if(DEBUGGING) LOG.write("Node.requestResource link="+Link+" mtxName="+mutexName+" ");
-					try
+					if(hasResource && isResourceFree)
 					{
-						reqesterNodeProxy.HasResource=true;
-					}
-					catch(Exception ex)
+						// Returning here leaves link, hasResource and the queue unchanged.
+						if(Name.Equals(requesterName)) // no need to pass the token to myself
+							return;
+						// Local state is given up before the remote assignment; if that assignment
+						// fails, the resource is taken back and this node stays the root.
+						HasResource=false;
+						Link=sourceName;
+						NextInQueue="";
+
+						Node reqesterNodeProxy=getNodeProxy(requesterName);
+
+						string mutexName=Name+"_"+requesterName;
+						if(DEBUGGING) LOG.write("Node.requestResource link="+Link+" mtxName="+mutexName+" ");
+						try
+						{
+							reqesterNodeProxy.HasResource=true;
+						}
+						catch(Exception ex)
+						{
+							if(DEBUGGING) LOG.write("Node.requestResource "+ex.Message+" "+ex.StackTrace);
+							Link=name;
+							setInitResource(true);
+						}
+					} 
+					else // otherwise queue the request and change the link to the sender who made the request
 					{
-						if(DEBUGGING) LOG.write("Node.requestResource "+ex.Message+" "+ex.StackTrace);
+						// Busy, or holding nothing while link is self: this node becomes the root for
+						// the requester, which is served when the resource is freed.
+						NextInQueue=requesterName;
+						Link=sourceName;
 					}
-				} 
-				else // otherwise queue the request and change the link to the sender who made the request
-				{
-					// Busy, or holding nothing while link is self: this node becomes the root for
-					// the requester, which is served when the resource is freed.
-					NextInQueue=requesterName;
-					Link=sourceName;
 				}
 			}
 		}
@@ -289,8 +295,8 @@ namespace FENVIVIK.Arrow.Protocol
 		{
 			System.Threading.Thread.Sleep(3000);
 			// Setting this to true raises RsFreeEvent, which passes the resource to any queued
-			// node.
-			IsResourceFree=true;
+			// node; requestResource reads and queues under the same lock.
+			lock(this) IsResourceFree=true;
 		}
 
 
@@ -321,17 +327,18 @@ namespace FENVIVIK.Arrow.Protocol
 				{
 					string mtxName=Name+"_"+nextInQueue;
 					if(DEBUGGING) LOG.write("Node.freeEventHandler qNode="+qNode.Name+" mtxName="+mtxName);
-					// The resource is released locally before the handover, so a failed remote
-					// call leaves no holder.
+					// The resource is released locally before the handover; a failed remote call
+					// takes it back and leaves the waiter queued.
 					HasResource=false;
-					NextInQueue="";
 					try
 					{
 						qNode.HasResource=true;
+						NextInQueue="";
 					}
 					catch(Exception ex)
 					{
 						if(DEBUGGING) LOG.write("Node.freeEventHandler "+ex.Message+" "+ex.StackTrace);
+						setInitResource(true);
 					}
 				} // end if
 			} // end if
@@ -345,7 +352,7 @@ namespace FENVIVIK.Arrow.Protocol
 			string sourceName=e.Source;
 			string reqsterName=e.Requester;
 			string mtxName=e.MutexName;
-			if(DEBUGGING) LOG.write("Node.requestEventHandler dest="+destNode.Name+" source="+sourceName+" requester="+reqsterName+" mtxName="+mtxName);
+			if(DEBUGGING) LOG.write("Node.requestEventHandler dest="+(destNode==null ? "null" : destNode.Name)+" source="+sourceName+" requester="+reqsterName+" mtxName="+mtxName);
 			// Uses the same sender-and-destination mutex names as Stabilizer, but waits up to 5
 			// minutes instead of 60 seconds.
 			Mutex nodeMutex=new Mutex(false, mtxName);

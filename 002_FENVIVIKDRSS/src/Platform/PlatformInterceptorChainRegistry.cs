@@ -275,9 +275,8 @@ namespace FENVIVIK.DRSS.Platform
     private IEnumerator GetChainDependents(Guid guiChainID, Hashtable htDependents)
     {
       if (htDependents.ContainsKey(guiChainID) == false) throw new InvalidObjectIDException(guiChainID);
-      // This enumerates the live dependents table. A Hashtable enumerator throws
-      // InvalidOperationException on MoveNext once the table has been changed.
-      return ((Hashtable)htDependents[guiChainID]).Values.GetEnumerator();
+      // A snapshot of the dependents, so later changes to the table do not break the enumeration.
+      return new ArrayList(((Hashtable)htDependents[guiChainID]).Values).GetEnumerator();
     }
 
 
@@ -413,10 +412,10 @@ namespace FENVIVIK.DRSS.Platform
         // types.
         moNewIC = (ManagedObject)Activator.CreateInstance(typInterceptor, objFullArguments);
       }
-      catch (Exception)
+      catch (MissingMethodException)
       {
-        // Any exception from the first attempt leads here, including one thrown inside a
-        // constructor that did match. An exception from this second attempt goes to the caller,
+        // Only a missing constructor leads here; an exception thrown inside a constructor that did
+        // match goes to the caller. An exception from this second attempt goes to the caller,
         // and the chain is left unchanged.
         moNewIC = (ManagedObject)Activator.CreateInstance(typInterceptor, objArguments);
       }

@@ -776,13 +776,12 @@ namespace FENVIVIK.DRSS.Platform
                 Array.Copy(objArguments, 0, objArgumentsForConstructor, 1, objArguments.Length);
                 objTarget = Activator.CreateInstance(typTargetType, objArgumentsForConstructor);
             }
-            catch (Exception e) // There was no constructor with "Platform" as its first argument
+            catch (MissingMethodException e) // There was no constructor with "Platform" as its first argument
             {
                 e.ToString(); // Just to remove the warning for unreferenced exceptions.
-                // Any failure of the first attempt leads to a second attempt with the arguments
-                // alone. This includes an exception thrown inside a matching constructor, which
-                // could then run twice. If this attempt also throws, the exception reaches the
-                // caller and nothing is registered.
+                // Only a missing constructor leads to a second attempt with the arguments alone; an
+                // exception thrown inside a matching constructor reaches the caller. If this attempt
+                // also throws, the exception reaches the caller and nothing is registered.
                 objTarget = Activator.CreateInstance(typTargetType, objArguments);
             }
 

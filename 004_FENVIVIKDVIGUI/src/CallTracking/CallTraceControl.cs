@@ -92,13 +92,14 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 
 				// Keys are each dot's top-left corner, not its centre, so the hit test is offset
 				// by half a diameter.
+				int intHalfDiameter = this.Height / 3 / 2;
 				ICollection clctPoints = htPointToLogEntry.Keys;
 				foreach(Point pntCurrent in clctPoints)
 				{
-					// With Height 40 the radius is 8; every stored point within 8 pixels opens the
-					// dialog, each later Show overwriting the earlier one.
-					int intDistance = (int)Math.Sqrt(Math.Pow(pntCurrent.X - meaArgs.X, 2) +
-										Math.Pow(pntCurrent.Y - meaArgs.Y, 2));
+					// With Height 40 the radius is 8; every dot whose centre is within 8 pixels opens
+					// the dialog, each later Show overwriting the earlier one.
+					int intDistance = (int)Math.Sqrt(Math.Pow(pntCurrent.X + intHalfDiameter - meaArgs.X, 2) +
+										Math.Pow(pntCurrent.Y + intHalfDiameter - meaArgs.Y, 2));
 
 					// Test to see if this point is close enough to the one that was
 					// selected to warrant showing its log entry.
@@ -208,6 +209,10 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 					this.alLogEntries.AddRange(alIgoreList);
 				}
 			}
+
+			fnt.Dispose();
+			br.Dispose();
+			pn.Dispose();
 		}
 
 		protected override void 

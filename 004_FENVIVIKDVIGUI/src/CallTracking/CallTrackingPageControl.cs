@@ -200,7 +200,9 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 								Label lblLabel				= this.lblTargetIDs[this.intNextAvailableControl];
 								CallTraceControl ctcCurrent	= this.ctcCallTraces[this.intNextAvailableControl];
 								this.intNextAvailableControl++;
-								lblLabel.Text				= guidCurrentTargetID.ToString();
+								// Set on the thread of the form's window (a page not shown yet has no window
+								// of its own), without waiting, as Clear holds this lock on that thread.
+								this.FindForm().BeginInvoke((MethodInvoker)delegate { lblLabel.Text = guidCurrentTargetID.ToString(); });
 								this.htTargetIDToCallTrace.Add(guidCurrentTargetID, ctcCurrent);
 							}
 							else
@@ -218,8 +220,8 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 						}
 					}
 				}
-				// Refresh is called from this worker thread rather than marshalled through Invoke.
-				this.Refresh();
+				// Refresh is marshalled to the thread of the form's window.
+				this.FindForm().Invoke((MethodInvoker)this.Refresh);
 			}
 		}
 

@@ -56,10 +56,10 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 			this.lvArguments.Items.Clear();
 			for(int intIndex = 0; intIndex < cleLogEntry.CallInformation.Arguments.Length; intIndex++)
 			{
-				// Assumes ParameterTypes is at least as long as Arguments; a null argument would
-				// fail at ToString.
+				// Assumes ParameterTypes is at least as long as Arguments; a null argument shows as
+				// an empty value.
 				ListViewItem liItem			= new ListViewItem(cleLogEntry.CallInformation.ParameterTypes[intIndex].ToString());
-				liItem.SubItems.Add(cleLogEntry.CallInformation.Arguments[intIndex].ToString());
+				liItem.SubItems.Add(Convert.ToString(cleLogEntry.CallInformation.Arguments[intIndex]));
 				this.lvArguments.Items.Add(liItem);
 			}
 

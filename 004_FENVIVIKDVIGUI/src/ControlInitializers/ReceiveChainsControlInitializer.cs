@@ -167,8 +167,8 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 			}
 
 			// This runs after success and after any caught failure, so an error never leaves the
-			// page disabled.
-			ctrReceiveChainsPageControl.Enabled = true;
+			// page disabled; the page is changed on the thread of its window.
+			ctrReceiveChainsPageControl.Invoke((MethodInvoker)delegate { ctrReceiveChainsPageControl.Enabled = true; });
 		}
 
 		///////////////////////////////////////////////////////////////////////////////////		

@@ -133,8 +133,8 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 			}
 
 			// This runs after success and after any caught failure, so an error never leaves the
-			// page disabled.
-			ctrSendChainsPageControl.Enabled = true;
+			// page disabled; the page is changed on the thread of its window.
+			ctrSendChainsPageControl.Invoke((MethodInvoker)delegate { ctrSendChainsPageControl.Enabled = true; });
 		}
 
 		///////////////////////////////////////////////////////////////////////////////////		

@@ -77,11 +77,11 @@ namespace FENVIVIK.DVI.GUI.Dialogs
 		{
 			try
 			{ 
-                // These parses only validate the input. The values are read again through the
-                // IPEndPoint property.
+                // These parses only validate the input, the port against the range of an end
+                // point. The values are read again through the IPEndPoint property.
                 IPAddress.Parse(tbIPAddress.Text);
 
-                Int32.Parse(tbPortNumber.Text);
+                new IPEndPoint(IPAddress.Any, Int32.Parse(tbPortNumber.Text));
 
 				DialogResult = DialogResult.OK;
             }

@@ -160,7 +160,7 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 				RaiseSystemEvent(xcpthrown.ToString());
 			}
 
-			btnRefresh.Enabled = true;
+			FindForm().Invoke((MethodInvoker)delegate { btnRefresh.Enabled = true; });
 		}
 
 		/// <summary>

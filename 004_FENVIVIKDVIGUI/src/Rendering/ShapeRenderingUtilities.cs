@@ -157,6 +157,8 @@ namespace FENVIVIK.DVI.GUI.Rendering
 					grpCanvas.DrawString(strTickLabel, fntFont, brFontBrush, pntUpperLeft);
 				}
 			}
+
+			brFontBrush.Dispose();
 		}
 	}
 }

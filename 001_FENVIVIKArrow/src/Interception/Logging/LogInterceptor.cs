@@ -81,6 +81,8 @@ namespace FENVIVIK.Arrow.Interception.Logging
 				{
 					writeToLogFile("FIND", parameters[0].ToString() + " (initiated by " 
 						+ parameters[1] + ")", "local Stabilizer");
+					finds.addMessage(DateTime.Now.ToString() + " FIND from " + parameters[0].ToString()
+						+ " (initiated by " + parameters[1] + ")");
 					all.addMessage(DateTime.Now.ToString() + " FIND from " + parameters[0].ToString());                    
 				}
 			}
@@ -128,11 +130,18 @@ namespace FENVIVIK.Arrow.Interception.Logging
 			{
 				try
 				{
-					// The file is reopened in append mode for every line; only path and IO errors
-					// are caught, shown in a message box, and the line is lost.
+					// The file is reopened in append mode for every line and closed even when the
+					// write fails; only path and IO errors are caught, shown in a message box, and
+					// the line is lost.
 					sw = new StreamWriter(logFileName, true);
-					sw.WriteLine(DateTime.Now.ToString() + " " + methodName + " from "+ initiator);
-					sw.Close();
+					try
+					{
+						sw.WriteLine(DateTime.Now.ToString() + " " + methodName + " from "+ initiator);
+					}
+					finally
+					{
+						sw.Close();
+					}
 
 				}
 				catch (PathTooLongException)

@@ -57,9 +57,8 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 		/// <param name="name">Child's name.</param>
 		public void resetChildObs(string name)
 		{
-			// Only this method locks childObs; incrChildSnd and decrChildSnd change it under the
-			// childSnd lock instead.
-			lock(childObs)
+			// The same lock as incrChildSnd and decrChildSnd, which change childObs too.
+			lock(childSnd)
 			{
 				childObs[name] = 0;
 			}

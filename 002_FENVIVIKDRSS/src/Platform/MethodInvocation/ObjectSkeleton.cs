@@ -52,7 +52,8 @@ namespace FENVIVIK.DRSS.Platform.MethodInvocation
 				}
 				catch(Exception e)
 				{
-					objResult   = e;
+					//The target's own exception goes back, not the reflection wrapper around it.
+					objResult   = e is TargetInvocationException ? e.InnerException : e;
 					bolIsException = true;
 				}
 				

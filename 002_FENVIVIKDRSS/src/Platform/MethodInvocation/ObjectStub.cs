@@ -121,10 +121,10 @@ namespace FENVIVIK.DRSS.Platform.MethodInvocation
 		{
 			ArrayList aloList = new ArrayList();
 			
-			//The return message takes the arguments by position, with the out values in their places.
+			//The return message takes the arguments by position, with the out and ref values in their places.
 			for(int i = 0; i < piParameters.Length; i++)
 			{
-				aloList.Add(piParameters[i].IsOut ? objArguments[i] : null);
+				aloList.Add(piParameters[i].ParameterType.IsByRef ? objArguments[i] : null);
 			}
 			
 			return aloList.ToArray();
@@ -189,7 +189,7 @@ namespace FENVIVIK.DRSS.Platform.MethodInvocation
 			return moiObjectInformation.ToString();
 		}
 		
-		public void Finalize()
+		~ObjectStub()
 		{
 			dlgUnregisterStub(moiObjectInformation.ObjectID);
 		}

@@ -22,7 +22,7 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 		{
 			get
 			{
-				rwlLock.AcquireReaderLock(0);
+				rwlLock.AcquireReaderLock(Timeout.Infinite);
 
 				int intCount = alInterceptors.Count;
 
@@ -34,20 +34,30 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 
 		public void RegisterInterceptor(int intIndex, Object objInterceptor)
 		{
-			rwlLock.AcquireWriterLock(0);
+			rwlLock.AcquireWriterLock(Timeout.Infinite);
 
-			alInterceptors.Insert(intIndex, objInterceptor);
-
-			rwlLock.ReleaseWriterLock();
+			try
+			{
+				alInterceptors.Insert(intIndex, objInterceptor);
+			}
+			finally
+			{
+				rwlLock.ReleaseWriterLock();
+			}
 		}
 
 		public void UnregisterInterceptor(int intIndex)
 		{
-			rwlLock.AcquireWriterLock(0);
+			rwlLock.AcquireWriterLock(Timeout.Infinite);
 
-			alInterceptors.RemoveAt(intIndex);
-
-			rwlLock.ReleaseWriterLock();
+			try
+			{
+				alInterceptors.RemoveAt(intIndex);
+			}
+			finally
+			{
+				rwlLock.ReleaseWriterLock();
+			}
 		}
 
 

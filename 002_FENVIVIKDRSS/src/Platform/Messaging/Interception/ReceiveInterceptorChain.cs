@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 using FENVIVIK.DRSS.Platform.Messaging.Transport;
 
@@ -32,24 +33,31 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 
 		public void ReceiveMessage(Message msg)
 		{
-			rwlLock.AcquireReaderLock(0);
+			rwlLock.AcquireReaderLock(Timeout.Infinite);
 			
-			Boolean bolContentProvidersRecognized = ContentProvidersRecognized(msg);
+			Boolean bolContentProvidersRecognized = false;
 
-			if (bolContentProvidersRecognized)
+			try
 			{
-				for (int i = 0; i < alInterceptors.Count; ++i)
+				bolContentProvidersRecognized = ContentProvidersRecognized(msg);
+
+				if (bolContentProvidersRecognized)
 				{
-					((ReceiveInterceptor)alInterceptors[i]).InterceptMessage(ref msg);
-				
-					if (msg == null)
+					for (int i = 0; i < alInterceptors.Count; ++i)
 					{
-						break;
+						((ReceiveInterceptor)alInterceptors[i]).InterceptMessage(ref msg);
+				
+						if (msg == null)
+						{
+							break;
+						}
 					}
 				}
 			}
-
-			rwlLock.ReleaseReaderLock();
+			finally
+			{
+				rwlLock.ReleaseReaderLock();
+			}
 
 			if (!bolContentProvidersRecognized)
 			{
@@ -91,6 +99,8 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 					{
 						return false;
 					}
+
+					++intInterceptorsIn;
 				}
 			}
 

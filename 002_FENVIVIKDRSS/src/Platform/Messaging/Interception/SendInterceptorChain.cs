@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 {
@@ -20,19 +21,24 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Interception
 
 		public void SendMessage(int intThreadID, Message msg)
 		{
-			rwlLock.AcquireReaderLock(0);
+			rwlLock.AcquireReaderLock(Timeout.Infinite);
 
-			for (int i = 0; i < alInterceptors.Count; ++i)
+			try
 			{
-				((SendInterceptor)alInterceptors[i]).InterceptMessage(intThreadID, ref msg);
-				
-				if (msg == null)
+				for (int i = 0; i < alInterceptors.Count; ++i)
 				{
-					break;
+					((SendInterceptor)alInterceptors[i]).InterceptMessage(intThreadID, ref msg);
+				
+					if (msg == null)
+					{
+						break;
+					}
 				}
 			}
-
-			rwlLock.ReleaseReaderLock();
+			finally
+			{
+				rwlLock.ReleaseReaderLock();
+			}
 
 			if (msg != null)
 			{

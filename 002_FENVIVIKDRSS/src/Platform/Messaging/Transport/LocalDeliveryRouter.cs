@@ -24,15 +24,14 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 
 		public void ReceiveMessage(Message msg)
 		{
-			rwlLock.AcquireReaderLock(0);
+			rwlLock.AcquireReaderLock(Timeout.Infinite);
 
 			Boolean bDelivered = false;
+			MessageReceiver mr = null;
 
 			if (htRoutingTable.Contains(msg.DestinationAddress.ObjectID))
 			{
-				MessageReceiver mr = (MessageReceiver)htRoutingTable[msg.DestinationAddress.ObjectID];
-
-				mr.ReceiveMessage(msg);
+				mr = (MessageReceiver)htRoutingTable[msg.DestinationAddress.ObjectID];
 				
 				bDelivered = true;
 			}
@@ -43,18 +42,31 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 			{
 				throw new MessageUndeliverableException(msg);
 			}
+
+			// The receiver is called after the lock is released: a call that runs long, throws, or
+			// registers or unregisters a receiver itself holds up no registration.
+			mr.ReceiveMessage(msg);
 		}
 
 		#endregion
 
 		public void RegisterMessageReceiver(Guid guiObjectID, MessageReceiver mrReceiver)
 		{
-			htRoutingTable.Add(guiObjectID, mrReceiver);
+			rwlLock.AcquireWriterLock(Timeout.Infinite);
+
+			try
+			{
+				htRoutingTable.Add(guiObjectID, mrReceiver);
+			}
+			finally
+			{
+				rwlLock.ReleaseWriterLock();
+			}
 		}
 
 		public void UnregisterMessageReceiver(Guid guiObjectID)
 		{
-			rwlLock.AcquireWriterLock(0);
+			rwlLock.AcquireWriterLock(Timeout.Infinite);
 
 			htRoutingTable.Remove(guiObjectID);
 

@@ -115,6 +115,7 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 				{
 					TcpClient tcpClient = new TcpClient(msg.DestinationAddress.PlatformIPEndPoint.Address.ToString(),
 						msg.DestinationAddress.PlatformIPEndPoint.Port);
+					tcpClient.SendTimeout = intSendTimeout;
 
 					ctpSocket = new TCPClientUsedPair(tcpClient);
 
