@@ -71,11 +71,7 @@ namespace FENVIVIK.DRSS.ManagedObjects
 
 		public override String ToString()
 		{
-			String strResult;
-
-			strResult = "Object ID: [" + guiObjectID + "] ; Name: [" + strName + "] ; Description: [" + strDescription + "] ; Specification: [" + objSpecification + "]";
-
-			return strResult;
+			return "Object ID: [" + guiObjectID + "] ; Name: [" + strName + "] ; Description: [" + strDescription + "] ; Specification: [" + objSpecification + "]";
 		}
 
 		#endregion

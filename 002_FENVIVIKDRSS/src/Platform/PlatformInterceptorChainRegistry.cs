@@ -285,14 +285,10 @@ namespace FENVIVIK.DRSS.Platform
     /// </summary>
     public Guid RegisterSendInterceptor(int intIndex, Type typInterceptor, params object[] objArguments)
     {
-      Guid guiRetID;
-
       lock (plaLocalPlatform)
       {
-        guiRetID = RegisterSendInterceptor(sicDefaultSendChain.ObjectInformation.ObjectID, intIndex, typInterceptor, objArguments);
+        return RegisterSendInterceptor(sicDefaultSendChain.ObjectInformation.ObjectID, intIndex, typInterceptor, objArguments);
       }
-
-      return guiRetID;
     }
 
     public Guid RegisterSendInterceptor(Guid guiChainID, int intIndex, Type typInterceptor, params object[] objArguments)
@@ -339,14 +335,10 @@ namespace FENVIVIK.DRSS.Platform
     /// </summary>
     public Guid RegisterReceiveInterceptor(int intIndex, Type typInterceptor, params object[] objArguments)
     {
-      Guid guiRetID;
-
       lock (plaLocalPlatform)
       {
-        guiRetID = RegisterReceiveInterceptor(ricDefaultReceiveChain.ObjectInformation.ObjectID, intIndex, typInterceptor, objArguments);
+        return RegisterReceiveInterceptor(ricDefaultReceiveChain.ObjectInformation.ObjectID, intIndex, typInterceptor, objArguments);
       }
-
-      return guiRetID;
     }
 
     public Guid RegisterReceiveInterceptor(Guid guiChainID, int intIndex, Type typInterceptor, params object[] objArguments)
@@ -419,10 +411,9 @@ namespace FENVIVIK.DRSS.Platform
         // and the chain is left unchanged.
         moNewIC = (ManagedObject)Activator.CreateInstance(typInterceptor, objArguments);
       }
-      InterceptorChain icTemp = (InterceptorChain)htChains[guiChainID];
       // The interceptor is inserted only after it was built, so a failed construction never leaves
       // a partial entry in the chain.
-      icTemp.RegisterInterceptor(intIndex, moNewIC);
+      ((InterceptorChain)htChains[guiChainID]).RegisterInterceptor(intIndex, moNewIC);
 
       return moNewIC;
     }

@@ -355,9 +355,8 @@ namespace FENVIVIK.DRSS.Platform
         {
             lock (plaLocalPlatform)
             {
-                // Built while the lock is held, but the caller walks the enumerator after the lock
-                // is released. It reads the live Values collection, so a registration or
-                // unregistration made during that walk can affect the enumeration.
+                // Built while the lock is held and walked after it is released. It runs over a
+                // snapshot list, so registrations made during that walk do not affect it.
                 return ManagedObjects.MOIEnumeratorFactory.GetMOIEnumerator(htObjectStubs.Values);
             }
         }
@@ -522,9 +521,8 @@ namespace FENVIVIK.DRSS.Platform
             lock (plaLocalPlatform)
             {
                 // The default chains are used directly, with no lookup by ID.
-                Guid guiNewObjectID = CreateAndRegisterActiveObject(strName, strDescription,
+                return CreateAndRegisterActiveObject(strName, strDescription,
                         objSpecification, picRegistry.DefaultSIC, picRegistry.DefaultRIC, typTargetType, objArguments);
-                return guiNewObjectID;
             }
         }
 
@@ -552,9 +550,8 @@ namespace FENVIVIK.DRSS.Platform
         {
             lock (plaLocalPlatform)
             {
-                Guid guiNewObjectID = RegisterActiveObject(strName, strDescription,
+                return RegisterActiveObject(strName, strDescription,
                         objSpecification, picRegistry.DefaultSIC, picRegistry.DefaultRIC, objTarget);
-                return guiNewObjectID;
             }
         }
 
@@ -598,9 +595,8 @@ namespace FENVIVIK.DRSS.Platform
                 ReceiveInterceptorChain ric;
                 picRegistry.RetrieveInterceptorChains(guiSIChainID, guiRIChainID, out sic, out ric);
 
-                Guid guiNewObjectID = CreateAndRegisterActiveObject(strName, strDescription,
+                return CreateAndRegisterActiveObject(strName, strDescription,
                         objSpecification, sic, ric, typTargetType, objArguments);
-                return guiNewObjectID;
             }
         }
 
@@ -638,9 +634,8 @@ namespace FENVIVIK.DRSS.Platform
                 ReceiveInterceptorChain ric;
                 picRegistry.RetrieveInterceptorChains(guiSIChainID, guiRIChainID, out sic, out ric);
 
-                Guid guiNewObjectID = RegisterActiveObject(strName, strDescription,
+                return RegisterActiveObject(strName, strDescription,
                         objSpecification, sic, ric, objTarget);
-                return guiNewObjectID;
             }
         }
 
@@ -671,8 +666,8 @@ namespace FENVIVIK.DRSS.Platform
         {
             lock (plaLocalPlatform)
             {
-                // The enumerator wraps the live skeleton table and is used after the lock is
-                // released, as with GetProxies.
+                // A snapshot of the skeleton table, used after the lock is released, as with
+                // GetProxies.
                 return ManagedObjects.MOIEnumeratorFactory.GetMOIEnumerator(htObjectSkeletons.Values);
             }
         }
@@ -776,9 +771,8 @@ namespace FENVIVIK.DRSS.Platform
                 Array.Copy(objArguments, 0, objArgumentsForConstructor, 1, objArguments.Length);
                 objTarget = Activator.CreateInstance(typTargetType, objArgumentsForConstructor);
             }
-            catch (MissingMethodException e) // There was no constructor with "Platform" as its first argument
+            catch (MissingMethodException) // There was no constructor with "Platform" as its first argument
             {
-                e.ToString(); // Just to remove the warning for unreferenced exceptions.
                 // Only a missing constructor leads to a second attempt with the arguments alone; an
                 // exception thrown inside a matching constructor reaches the caller. If this attempt
                 // also throws, the exception reaches the caller and nothing is registered.

@@ -76,7 +76,7 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 				}
 				catch (SocketException e)
 				{
-					if (e.ErrorCode != 10004)
+					if (e.ErrorCode != (int)SocketError.Interrupted)
 					{
 						if (ConnectExceptionEvent != null)
 						{
@@ -115,7 +115,7 @@ namespace FENVIVIK.DRSS.Platform.Messaging.Transport
 				}
 				catch (IOException e)
 				{
-					if (!(e.InnerException != null && e.InnerException.GetType().Equals(typeof(SocketException)) && ((SocketException)e.InnerException).ErrorCode == 10060))
+					if (!(e.InnerException != null && e.InnerException.GetType().Equals(typeof(SocketException)) && ((SocketException)e.InnerException).ErrorCode == (int)SocketError.TimedOut))
 					{
 						if (ReceiveExceptionEvent != null)
 						{
