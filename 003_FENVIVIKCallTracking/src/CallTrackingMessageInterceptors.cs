@@ -23,7 +23,7 @@ namespace FENVIVIK.CallTracking
 
 		#endregion
 
-		#region Contructors
+		#region Constructors
 		
 		public CallTrackingReceiveInterceptor (Platform plaLocalPlatform, TransportLayer tlTransportLayer,
 			PlatformHostedObjectAddress phoRemoteCallLogAddress) :
@@ -76,9 +76,9 @@ namespace FENVIVIK.CallTracking
 					this.clCallLog.LogCall(cleLogEntry);
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				e.ToString();
+				// A call that cannot be logged still goes on through the chain.
 			}
 		}
 
@@ -142,9 +142,9 @@ namespace FENVIVIK.CallTracking
 					this.clCallLog.LogCall(cleLogEntry);
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				e.ToString();
+				// A call that cannot be logged still goes on through the chain.
 			}
 		}
 
