@@ -32,8 +32,8 @@ namespace FENVIVIK.Arrow.Demo
 		/// </summary>
 		/// <param name="args">
 		///  args should contain 3 to 7 arguments:
-		/// 0: port
-		/// 1: size of the node grid
+		/// 0: x position of the node window
+		/// 1: y position of the node window
 		/// Required: -config:Argument, Argument is the name of an xml node config file for RI, example, -config:NodeConfig.xml
 		/// Optional: specify the following arguments as -argName:Argument
 		///         -stab:Argument, Argument is the name of an xml stab config file for the stabilizer
@@ -50,16 +50,16 @@ namespace FENVIVIK.Arrow.Demo
 				MessageBox.Show("Invalid number of arguments, should be 3-7.");
 			else
 			{
-				// first two args are port and grid size
-				int port = int.Parse(args[0]);
+				// first two args are the window position
+				int windowX = int.Parse(args[0]);
 				// Both leading arguments must be integers, and int.Parse throws on anything else
 				// before the options are read.
-				int gridSize = int.Parse(args[1]);                
+				int windowY = int.Parse(args[1]);                
 				// the others are options and files
 				string RIFName = "", SFName="", logFName="";
 				bool faulty = false;
-				// The loop starts at 0, so the port and grid size are scanned too; they never
-				// match an option prefix, so they are skipped.
+				// The loop starts at 0, so the window position is scanned too; it never
+				// matches an option prefix, so it is skipped.
 				for (int i = 0; i < args.Length; i++)
 					if (args[i].StartsWith("-config:"))
 						RIFName = args[i].Substring(8, args[i].Length - 8);
@@ -83,15 +83,15 @@ namespace FENVIVIK.Arrow.Demo
 
 				// The form exists before the node because Node, the fault injector and the log
 				// interceptor all take it and hook buttons onto it.
-				NodeForm frm = new NodeForm(port, gridSize);
+				NodeForm frm = new NodeForm(windowX, windowY);
 				// NodeFile yields a fixed array of seven entries: port, name, link, has-resource
 				// flag, tree neighbors, and two name-keyed tables of ips and ports.
 				object[] RIparams = (object[])new NodeFile(RIFName).readConfigFile();
 				int nodePort = Convert.ToInt32(RIparams[0].ToString());
 				string nodeName = RIparams[1].ToString();
-				string nodeHasResource = RIparams[2].ToString();
+				string nodeLink = RIparams[2].ToString();
 				// NodeFile already upper-cases has-resource, so "y" and "Y" both count as true.
-				bool HasResource = RIparams[3].ToString().Equals("Y")?true:false;
+				bool hasResource = RIparams[3].ToString().Equals("Y");
 				ArrayList nodeTreeNeighbors = (ArrayList)RIparams[4];
 				// This is the first call, which fills the shared Configuration; later calls with
 				// no arguments return that same instance.
@@ -102,12 +102,12 @@ namespace FENVIVIK.Arrow.Demo
 					log = new DebugLog(nodeName + ".debug");
 				Node node = null;
 				if (DEBUGGING)
-					node = new Node(nodeName, nodeHasResource, nodeTreeNeighbors,
-						Configuration.getInstance(), HasResource, ref frm, log);
+					node = new Node(nodeName, nodeLink, nodeTreeNeighbors,
+						Configuration.getInstance(), hasResource, ref frm, log);
 						
 				else
-					node = new Node(nodeName, nodeHasResource, nodeTreeNeighbors,
-						Configuration.getInstance(), HasResource, ref frm);
+					node = new Node(nodeName, nodeLink, nodeTreeNeighbors,
+						Configuration.getInstance(), hasResource, ref frm);
 				frm.setNode(ref node);
 				Node localNode = node;
                 
@@ -134,36 +134,36 @@ namespace FENVIVIK.Arrow.Demo
                 
 
 				// register active object
-				Guid stb_sicGuid, stb_ricGuid;
-				stb_ricGuid = localPla.InterceptorChainRegistry.RegisterRIChain(
+				Guid sicGuid, ricGuid;
+				ricGuid = localPla.InterceptorChainRegistry.RegisterRIChain(
 					"RIC",
 					"Receive Interceptor Chain",
 					null);
 
-				stb_sicGuid = localPla.InterceptorChainRegistry.RegisterSIChain(
+				sicGuid = localPla.InterceptorChainRegistry.RegisterSIChain(
 					"SIC",
 					"Send Interceptor Chain",
 					null);
 
 				// Only the first "Default" send chain is used, so one must exist; with none,
 				// Current fails and the cast throws.
-				IEnumerator localNodeEnum
+				IEnumerator defaultSicEnum
 					= localPla.InterceptorChainRegistry.GetMatchingSIChains("Default");
-				localNodeEnum.MoveNext();
-				ManagedObjectInformation localNodeManagedObj 
-					= (ManagedObjectInformation)localNodeEnum.Current;
-				Guid localNodeManObjGuid = localNodeManagedObj.ObjectID;
-				IEnumerator localRcvNodeEnum
+				defaultSicEnum.MoveNext();
+				ManagedObjectInformation defaultSic 
+					= (ManagedObjectInformation)defaultSicEnum.Current;
+				Guid defaultSicGuid = defaultSic.ObjectID;
+				IEnumerator defaultRicEnum
 					= localPla.InterceptorChainRegistry.GetMatchingRIChains("Default");
-				localRcvNodeEnum.MoveNext();
-				ManagedObjectInformation localRcvNodeManagedObj 
-					= (ManagedObjectInformation)localRcvNodeEnum.Current;
-				Guid localNodeRcvManObjGuid = localRcvNodeManagedObj.ObjectID;
+				defaultRicEnum.MoveNext();
+				ManagedObjectInformation defaultRic 
+					= (ManagedObjectInformation)defaultRicEnum.Current;
+				Guid defaultRicGuid = defaultRic.ObjectID;
 
 				// Outgoing calls use the new SIC, but incoming ones go through the Default receive
 				// chain rather than the RIC registered above.
-				ProxyCache.SICGuid   = stb_sicGuid;                    
-				ProxyCache.RICGuid   = localNodeRcvManObjGuid;                   
+				ProxyCache.SICGuid   = sicGuid;                    
+				ProxyCache.RICGuid   = defaultRicGuid;                   
 
 				// The raw node is registered with the Default send chain and the new RIC, so calls
 				// into it pass the receive interceptors added below.
@@ -171,8 +171,8 @@ namespace FENVIVIK.Arrow.Demo
 					node.Name,
 					"An instance of Node",
 					null,
-					localNodeManObjGuid,
-					stb_ricGuid,
+					defaultSicGuid,
+					ricGuid,
 					node);
 
 				// the Node object
@@ -181,8 +181,8 @@ namespace FENVIVIK.Arrow.Demo
 					localPla.LocalEndPoint,
 					nodeGuid),
 					typeof(Node),
-					stb_sicGuid,
-					localNodeRcvManObjGuid); 
+					sicGuid,
+					defaultRicGuid); 
                 				
 				// riFIndex keeps the receive interceptors packed in order, fault injector, then
 				// logger, then stabilizer, with no gaps whichever options are on.
@@ -192,7 +192,7 @@ namespace FENVIVIK.Arrow.Demo
 				if (faulty)
 				{
 					localPla.InterceptorChainRegistry.RegisterReceiveInterceptor(
-						stb_ricGuid,
+						ricGuid,
 						riFIndex,
 						typeof(FaultInjector),
 						new object[]{frm});
@@ -201,12 +201,12 @@ namespace FENVIVIK.Arrow.Demo
 
 				if (!logFName.Equals(""))
 				{
-					string logFName2 = new LogInterceptorFile(logFName).readConfigFile().ToString();
+					string logFileName = new LogInterceptorFile(logFName).readConfigFile().ToString();
 					localPla.InterceptorChainRegistry.RegisterReceiveInterceptor(
-						stb_ricGuid,
+						ricGuid,
 						riFIndex,
 						typeof(LogInterceptor),
-						new object[]{nodeName, logFName2, frm});
+						new object[]{nodeName, logFileName, frm});
 					riFIndex++;
 				}
 
@@ -216,21 +216,21 @@ namespace FENVIVIK.Arrow.Demo
 					// The stab file yields the parent name at index 0, which may be null, and the
 					// child names at index 1.
 					object[] StabParams = (object[])new StabRInterceptorFile(SFName).readConfigFile();
-					MessageHistory msg = new MessageHistory((ArrayList)StabParams[1],
+					MessageHistory history = new MessageHistory((ArrayList)StabParams[1],
 						nodeName, (string)StabParams[0]);
 					// The stabilizer wraps localNode, the raw object, not the proxy that node now
 					// holds.
 					Stabilizer stab = null;
 					if (DEBUGGING)
-						stab = new Stabilizer(localNode, StabParams[0] == null ? "" : (string)StabParams[0].ToString(), 
-							(ArrayList)StabParams[1], msg, log);
+						stab = new Stabilizer(localNode, StabParams[0] == null ? "" : StabParams[0].ToString(), 
+							(ArrayList)StabParams[1], history, log);
 					else
-						stab = new Stabilizer(localNode, StabParams[0] == null ? "" : (string)StabParams[0].ToString(), 
-							(ArrayList)StabParams[1], msg);
+						stab = new Stabilizer(localNode, StabParams[0] == null ? "" : StabParams[0].ToString(), 
+							(ArrayList)StabParams[1], history);
 					// The interceptor gets the raw stabilizer; the proxy made just below serves
 					// only remote callers.
 					localPla.InterceptorChainRegistry.RegisterReceiveInterceptor(
-						stb_ricGuid,
+						ricGuid,
 						riFIndex,
 						typeof(StabRInterceptor),
 						new object[]{stab, nodeName});
@@ -240,8 +240,8 @@ namespace FENVIVIK.Arrow.Demo
 						nodeName+"Stab",
 						"An instance of Stabilizer",
 						null,
-						localNodeManObjGuid,
-						stb_ricGuid,
+						defaultSicGuid,
+						ricGuid,
 						stab);
 					// the Stabilizer object
 					stab = (Stabilizer)localPla.StubSkeletonRegistry.GetActiveObjectProxy(
@@ -253,10 +253,10 @@ namespace FENVIVIK.Arrow.Demo
 					// The send interceptor takes index 0 of the send chain, so it runs before any
 					// other send interceptor.
 					localPla.InterceptorChainRegistry.RegisterSendInterceptor(
-						stb_sicGuid,
+						sicGuid,
 						0,
 						typeof(StabSInterceptor),
-						new object[]{msg, nodeName});
+						new object[]{history, nodeName});
 				}
 				#endregion
 
