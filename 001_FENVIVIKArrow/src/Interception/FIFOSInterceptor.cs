@@ -21,7 +21,7 @@ namespace FENVIVIK.Arrow.Interception
 		/// Rewrites outgoing requestResource calls so the source name gets the prefix "XXX"; the
 		/// requester name is kept.
 		/// </summary>
-		public override void InterceptMessage(int x, ref Message msg)
+		public override void InterceptMessage(int threadID, ref Message msg)
 		{
 			MessageContentLayer mcl=(MessageContentLayer)msg.MessageContent.Peek();
 			if((mcl.LayerContent).GetType().Equals(typeof(FENVIVIK.DRSS.Platform.MethodInvocation.MethodCallInformation)))

@@ -151,7 +151,7 @@ namespace FENVIVIK.Arrow.Protocol
 			{
 				string mutexName=Name+"_"+link;
 				// The proxy is taken before Link is changed, so the request goes to the old link.
-				Node nextNodeProxy=(Node)getNodeProxy(link);
+				Node nextNodeProxy=getNodeProxy(link);
 				Link=sourceName; //sets the last node that request was generated from
 				OnRequestEvent(new RequestEventArgs(nextNodeProxy, name, requesterName, mutexName));
 			}
@@ -171,13 +171,13 @@ namespace FENVIVIK.Arrow.Protocol
 						Link=sourceName;
 						NextInQueue="";
 
-						Node reqesterNodeProxy=getNodeProxy(requesterName);
+						Node requesterNodeProxy=getNodeProxy(requesterName);
 
 						string mutexName=Name+"_"+requesterName;
 						if(DEBUGGING) LOG.write("Node.requestResource link="+Link+" mtxName="+mutexName+" ");
 						try
 						{
-							reqesterNodeProxy.HasResource=true;
+							requesterNodeProxy.HasResource=true;
 						}
 						catch(Exception ex)
 						{
@@ -210,7 +210,7 @@ namespace FENVIVIK.Arrow.Protocol
 			}
 			else if(!hasResource && !link.Equals(name) && !isRequesting)
 			{
-				Node prevNodeProxy=(Node)getNodeProxy(link);
+				Node prevNodeProxy=getNodeProxy(link);
 				string mtxName=Name+"_"+link;
 				isRequesting=true;
 				NextInQueue="";
@@ -350,9 +350,9 @@ namespace FENVIVIK.Arrow.Protocol
 		{
 			Node destNode=e.Destination;
 			string sourceName=e.Source;
-			string reqsterName=e.Requester;
+			string requesterName=e.Requester;
 			string mtxName=e.MutexName;
-			if(DEBUGGING) LOG.write("Node.requestEventHandler dest="+(destNode==null ? "null" : destNode.Name)+" source="+sourceName+" requester="+reqsterName+" mtxName="+mtxName);
+			if(DEBUGGING) LOG.write("Node.requestEventHandler dest="+(destNode==null ? "null" : destNode.Name)+" source="+sourceName+" requester="+requesterName+" mtxName="+mtxName);
 			// Uses the same sender-and-destination mutex names as Stabilizer, but waits up to 5
 			// minutes instead of 60 seconds.
 			Mutex nodeMutex=new Mutex(false, mtxName);
@@ -366,7 +366,7 @@ namespace FENVIVIK.Arrow.Protocol
 				//Proceed after obtaining mutex:
 				try
 				{
-					destNode.requestResource(sourceName, reqsterName);
+					destNode.requestResource(sourceName, requesterName);
 				}
 				catch(Exception ex) 
 				{

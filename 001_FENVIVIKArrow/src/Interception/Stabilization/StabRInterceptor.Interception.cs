@@ -42,11 +42,11 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 				if(mci.MethodName.Equals("requestResource")) //filter the message
 				{
 					//check
-					Object[] argList=(Object[])mci.Arguments; //ala: string sourceName, string requesterName
+					Object[] argList=mci.Arguments; //ala: string sourceName, string requesterName
 					if(!stab.receiveFind(argList[0].ToString(), argList[1].ToString()))
 					{
 						//form the OK message
-						MethodResultInformation mri=new MethodResultInformation(mci.InvocationID, (Object[])mci.Arguments, false, null);
+						MethodResultInformation mri=new MethodResultInformation(mci.InvocationID, mci.Arguments, false, null);
 						//encapsulate it
 						msg=new Message(msg.DestinationAddress, msg.SourceAddress);
 						mcl=new MessageContentLayer(mri, mcl.ContentProviderID);						

@@ -25,7 +25,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 		/// Counts every outgoing requestResource per destination node; the count is lowered again
 		/// in Stabilizer.requestEventHandler.
 		/// </summary>
-		public override void InterceptMessage(int x, ref Message msg)
+		public override void InterceptMessage(int threadID, ref Message msg)
 		{
 			MessageContentLayer mcl=(MessageContentLayer)msg.MessageContent.Peek();
 			if((mcl.LayerContent).GetType().Equals(typeof(FENVIVIK.DRSS.Platform.MethodInvocation.MethodCallInformation)))
@@ -38,7 +38,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 					// Maps the destination endpoint back to a node name; yields an empty string
 					// when no configured node matches.
 					string parent=Configuration.getInstance().getNodeName(endPt.Address, endPt.Port);
-					Object[] argList=(Object[])mci.Arguments; //requesterName
+					Object[] argList=mci.Arguments; //requesterName
 
 					msgHist.setRequesterName(parent, argList[1].ToString());
 					msgHist.incrChildSnd(parent);

@@ -32,7 +32,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 		/// </summary>
 		private bool[] state;
 		private int[] sent;
-		private int[] v;
+		private int[] received;
 		private long[] epoch;
 
 		//for debugging
@@ -63,7 +63,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 			state=new bool[cSize];
 			epoch=new long[cSize];
 			sent=new int[cSize];
-			v=new int[cSize];
+			received=new int[cSize];
             firstTime=new bool[cSize];
 			
 
@@ -73,7 +73,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 				state[i]=false;
 				epoch[i]=0;
 				sent[i]=0;
-				v[i]=0;
+				received[i]=0;
                 firstTime[i]=true;
 			}
 
@@ -142,7 +142,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 						if(DEBUGGING && firstTime[i]) LOG.write("Stabilizer.schedule child="+child+" answers");
 						firstTime[i]=false;
 						epoch[i]++;
-						if(snd>rcv && state[i] && sent[i]==snd && v[i]==rcv)
+						if(snd>rcv && state[i] && sent[i]==snd && received[i]==rcv)
 						{
 							if(DEBUGGING) LOG.write("Stabilizer.schedule round="+epoch[i]+" lost find to "+child+", sending again");
 							state[i]=false;
@@ -153,7 +153,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 						{
 							state[i]=snd>rcv;
 							sent[i]=snd;
-							v[i]=rcv;
+							received[i]=rcv;
 						}
 					}
 					catch(Exception ex)
@@ -201,9 +201,9 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 		{
 			Node destNode=e.Destination;
 			string sourceName=e.Source;
-			string reqsterName=e.Requester;
+			string requesterName=e.Requester;
 			string mtxName=e.MutexName;
-			if(DEBUGGING) LOG.write("Stabilizer.requestEventHandler dest="+destNode.Name+" source="+sourceName+" requester="+reqsterName+" mtxName="+mtxName);
+			if(DEBUGGING) LOG.write("Stabilizer.requestEventHandler dest="+destNode.Name+" source="+sourceName+" requester="+requesterName+" mtxName="+mtxName);
 			// Named mutexes are shared across processes on the machine, so one name per sender and
 			// destination pair serializes requests along that link.
 			Mutex nodeMutex=new Mutex(false, mtxName);
@@ -219,7 +219,7 @@ namespace FENVIVIK.Arrow.Interception.Stabilization
 				//Proceed after obtaining mutex:
 				try
 				{
-					destNode.requestResource(sourceName, reqsterName);
+					destNode.requestResource(sourceName, requesterName);
 				}
 				catch(Exception ex) 
 				{
