@@ -164,7 +164,7 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 
 					// For each log entry, calculate where it belongs on the
 					// trace graph and render a circle there.
-					ArrayList alIgoreList = new ArrayList(this.alLogEntries.Count);
+					ArrayList alKeepList = new ArrayList(this.alLogEntries.Count);
 					// Drains the whole list; only entries inside the window are kept, so entries
 					// older than the window are dropped here for good.
 					while(this.alLogEntries.Count > 0)
@@ -176,8 +176,8 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 						// and are discarded too.
 						long lonAdjustedTimestamp = (long)(cleCurrent.Timestamp - new DateTime(2000, 1, 1)).TotalMilliseconds;
 
-						// Test to see if the event occurred before the cutoff date
-						// and should be placed in the ignore list.
+						// Test to see if the event occurred after the cutoff date
+						// and should be placed in the keep list.
 						//
 						if(lonAdjustedTimestamp >= lonTimestampCutoff &&
 							lonAdjustedTimestamp <= lonCurrentTimestamp)
@@ -199,14 +199,14 @@ namespace FENVIVIK.DVI.GUI.CallTracking
 							// so only that one is clickable.
 							if(!this.htPointToLogEntry.ContainsKey(pntTopLeft))
 								this.htPointToLogEntry.Add(pntTopLeft, cleCurrent);
-							alIgoreList.Add(cleCurrent);
+							alKeepList.Add(cleCurrent);
 						}
 					}
 
 					// Only the log entries that are still within the trace window
 					// are put back in the log entry list.
 					//  
-					this.alLogEntries.AddRange(alIgoreList);
+					this.alLogEntries.AddRange(alKeepList);
 				}
 			}
 

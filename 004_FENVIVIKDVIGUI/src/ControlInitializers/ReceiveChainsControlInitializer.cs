@@ -80,7 +80,7 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 
 		private void miViewInterceptors_Click(Object objSource, EventArgs eaArgs)
 		{
-			ManagedObjectInformation moifSelectedSIChain = (ManagedObjectInformation) ctrReceiveChainsPageControl.SelectedItems[0].Tag;
+			ManagedObjectInformation moifSelectedRIChain = (ManagedObjectInformation) ctrReceiveChainsPageControl.SelectedItems[0].Tag;
 
 			// The page stays disabled while the interceptors dialog is open. The thread body
 			// re-enables it.
@@ -93,7 +93,7 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 			Thread thrDialogDisplay = ThreadWithArgumentsFactory.CreateThread
 				(
 					thrstDisplayDialogThreadBody,
-					moifSelectedSIChain.ObjectID
+					moifSelectedRIChain.ObjectID
 				);
 
 			thrDialogDisplay.IsBackground = true;
@@ -105,14 +105,14 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 
 		private void miDeployCallTracking_Click(Object objSource, EventArgs eaArgs)
 		{
-			ManagedObjectInformation moifSelectedSIChain = (ManagedObjectInformation) ctrReceiveChainsPageControl.SelectedItems[0].Tag;
+			ManagedObjectInformation moifSelectedRIChain = (ManagedObjectInformation) ctrReceiveChainsPageControl.SelectedItems[0].Tag;
 
 			ThreadWithArgumentsStart thrstDeployCallTrackingThreadBody = new ThreadWithArgumentsStart(DeployCallTrackingThreadBody);
 
 			Thread thrCallTrackingDeployment = ThreadWithArgumentsFactory.CreateThread
 				(
 					thrstDeployCallTrackingThreadBody,
-					moifSelectedSIChain.ObjectID
+					moifSelectedRIChain.ObjectID
 				);
 
 			// A background thread keeps the remote registration off the UI thread and does not
@@ -157,9 +157,9 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 
 				// Elements are read from the receive-chain side, so the row indexes match what
 				// UnregisterReceiveInterceptor expects.
-				System.Collections.IEnumerator enmShareInterceptors = picRemoteRegistry.GetRIChainElements(guiChainID);
+				System.Collections.IEnumerator enmChainInterceptors = picRemoteRegistry.GetRIChainElements(guiChainID);
 
-				dlgReceiveInterceptors.ShowDialog(guiChainID, enmShareInterceptors);
+				dlgReceiveInterceptors.ShowDialog(guiChainID, enmChainInterceptors);
 			}
 			catch (Exception excError)
 			{

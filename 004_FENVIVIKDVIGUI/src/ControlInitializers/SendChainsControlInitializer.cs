@@ -123,9 +123,9 @@ namespace FENVIVIK.DVI.GUI.ControlInitializers
 
 				// Elements are read from the send-chain side, so the row indexes match what
 				// UnregisterSendInterceptor expects.
-				System.Collections.IEnumerator enmShareInterceptors = picRemoteRegistry.GetSIChainElements(guiChainID);
+				System.Collections.IEnumerator enmChainInterceptors = picRemoteRegistry.GetSIChainElements(guiChainID);
 
-				dlgSendInterceptors.ShowDialog(guiChainID, enmShareInterceptors);
+				dlgSendInterceptors.ShowDialog(guiChainID, enmChainInterceptors);
 			}
 			catch (Exception excError)
 			{

@@ -69,16 +69,16 @@ namespace FENVIVIK.DVI.GUI.Dialogs
 			// that row, not from whatever is selected later.
 			ThreadWithArgumentsStart thrstInvokeRemoveInterceptorThreadBody = new ThreadWithArgumentsStart(RemoveInterceptorThreadBody);
 
-			Thread thrInterceptorDeployment = ThreadWithArgumentsFactory.CreateThread
+			Thread thrInterceptorRemoval = ThreadWithArgumentsFactory.CreateThread
 				(
 					thrstInvokeRemoveInterceptorThreadBody,
 					dlgInterceptors.SelectedItems[0]
 				);
 
 			// A background thread, so a pending removal does not keep the process alive on exit.
-			thrInterceptorDeployment.IsBackground = true;
+			thrInterceptorRemoval.IsBackground = true;
 
-			thrInterceptorDeployment.Start();
+			thrInterceptorRemoval.Start();
 		}
 
 		///////////////////////////////////////////////////////////////////////////////////

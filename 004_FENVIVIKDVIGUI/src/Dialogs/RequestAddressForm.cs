@@ -62,10 +62,8 @@ namespace FENVIVIK.DVI.GUI.Dialogs
 					// 70000 parses as Int32 but lands in the catch, giving null.
 					return new IPEndPoint(IPAddress.Parse(tbIPAddress.Text), Int32.Parse(tbPortNumber.Text));
 				}
-				catch (Exception excError)
+				catch (Exception)
 				{
-                    excError.ToString();
-
 					return null;
 				}
 			}

@@ -41,7 +41,7 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 		/// </summary>
 		/// <seealso cref="ManagedObjectManager"/>
 		/// <seealso cref="ManagedObjectProducerDelegate"/>
-		private ManagedObjectProducerDelegate DLG_ProduceManagedObjects;
+		private ManagedObjectProducerDelegate dlgManagedObjectProducer;
 
 		/// <summary>
 		/// Required designer variable.
@@ -57,7 +57,7 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 			strEventMessagePrefix = null;
 			// The refresh button starts disabled in the designer code and is first enabled only
 			// after a refresh started from InitializeControl completes.
-			DLG_ProduceManagedObjects = null;
+			dlgManagedObjectProducer = null;
 		}
 
 		/// <seealso cref="System.Windows.Forms.ListView.SelectedListViewItemCollection"/>
@@ -89,7 +89,7 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 			// Prefix and producer are stored before the automatic refresh because the worker
 			// thread reads both. A null prefix sends messages unprefixed.
 			this.strEventMessagePrefix = strEventMessagePrefix;
-			this.DLG_ProduceManagedObjects = dlgManagedObjectProducer;
+			this.dlgManagedObjectProducer = dlgManagedObjectProducer;
 
 			// auto refresh
 			RefreshManagedObjects();
@@ -145,7 +145,7 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 			{
 				// ask the delegate we're bound to for another compilation of
 				// managed objects
-				IEnumerator enuManagedObjects = DLG_ProduceManagedObjects();
+				IEnumerator enuManagedObjects = dlgManagedObjectProducer();
 				// The list view is filled on the thread of the form's window (a page not shown yet
 				// has no window of its own); filling it from this worker thread races the window's
 				// own text layout.
@@ -153,11 +153,11 @@ namespace FENVIVIK.DVI.GUI.ManagedObjects
 
 				RaiseSystemEvent("View last refreshed " + DateTime.Now + ".");
 			}
-			catch (Exception xcpthrown)
+			catch (Exception excError)
 			{
 				// The full exception text, including the stack trace, goes to subscribers as the
 				// status message, prefixed like any other message.
-				RaiseSystemEvent(xcpthrown.ToString());
+				RaiseSystemEvent(excError.ToString());
 			}
 
 			FindForm().Invoke((MethodInvoker)delegate { btnRefresh.Enabled = true; });

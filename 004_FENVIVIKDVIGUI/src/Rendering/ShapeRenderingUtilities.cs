@@ -74,14 +74,14 @@ namespace FENVIVIK.DVI.GUI.Rendering
 			}
 
 			// convert new coordinates to int's so they'll work for Graphics functions
-			int nNewX1 = (int) ((double) dNewX + 0.5 * dOffsetX);
+			int nNewX1 = (int) (dNewX + 0.5 * dOffsetX);
 			// Casting to int truncates toward zero, so a corner can sit up to one pixel from its
 			// exact position.
-			int nNewY1 = (int) ((double) dNewY + 0.5 * dOffsetY);
+			int nNewY1 = (int) (dNewY + 0.5 * dOffsetY);
 			Point p1 = new Point(nNewX1, nNewY1);
 
-			int nNewX2 = (int) ((double) dNewX - 0.5 * dOffsetX);
-			int nNewY2 = (int) ((double) dNewY - 0.5 * dOffsetY);
+			int nNewX2 = (int) (dNewX - 0.5 * dOffsetX);
+			int nNewY2 = (int) (dNewY - 0.5 * dOffsetY);
 			Point p2 = new Point(nNewX2, nNewY2);
 
 			// draw the arrowhead
